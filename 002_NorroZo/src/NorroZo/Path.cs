@@ -1,0 +1,91 @@
+using System;
+
+namespace NorroZo
+{
+
+public class Path : IDisposable
+{
+	internal unsafe metaio.Path* path;
+
+	internal bool isPointer;
+
+	public unsafe Path()
+	{
+		this.isPointer = false;
+		metaio.Path* native = (metaio.Path*)Module1.@new(4u);
+		if (native != null)
+		{
+			try
+			{
+				native = Module1.agn(native);
+			}
+			catch
+			{
+				Module1.delete((void*)native);
+				throw;
+			}
+		}
+		this.path = native;
+	}
+
+	internal unsafe Path(metaio.Path* other)
+	{
+		this.isPointer = false;
+		metaio.Path* native = (metaio.Path*)Module1.@new(4u);
+		if (native != null)
+		{
+			try
+			{
+				native = Module1.agn(native, other);
+			}
+			catch
+			{
+				Module1.delete((void*)native);
+				throw;
+			}
+		}
+		this.path = native;
+	}
+
+	private void Destroy()
+	{
+		this.FreeNative();
+	}
+
+	private unsafe void FreeNative()
+	{
+		if (!this.isPointer)
+		{
+			metaio.Path* native = this.path;
+			if (native != null)
+			{
+				Module1.ago(native);
+				Module1.delete((void*)native);
+			}
+			this.path = null;
+		}
+	}
+
+	public unsafe bool empty()
+	{
+		return Module1.agl(this.path);
+	}
+
+	[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+	protected virtual void Dispose(bool disposing)
+	{
+		if (disposing)
+		{
+			this.Destroy();
+			return;
+		}
+		this.FreeNative();
+	}
+
+	public void Dispose()
+	{
+		this.Dispose(true);
+		GC.SuppressFinalize(this);
+	}
+}
+}

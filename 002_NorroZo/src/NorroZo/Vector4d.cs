@@ -1,0 +1,197 @@
+using System;
+
+namespace NorroZo
+{
+
+public class Vector4d : IDisposable
+{
+	internal unsafe metaio.Vector4d* vector4d;
+
+	public unsafe Vector4d(float x, float y, float z, float w)
+	{
+		metaio.Vector4d* native = (metaio.Vector4d*)Module1.@new(16u);
+		if (native != null)
+		{
+			try
+			{
+				native = Module1.aid(native, x, y, z, w);
+			}
+			catch
+			{
+				Module1.delete((void*)native);
+				throw;
+			}
+		}
+		this.vector4d = native;
+	}
+
+	public unsafe Vector4d(float n)
+	{
+		metaio.Vector4d* native = (metaio.Vector4d*)Module1.@new(16u);
+		if (native != null)
+		{
+			try
+			{
+				native = Module1.aid(native, n, n, n, n);
+			}
+			catch
+			{
+				Module1.delete((void*)native);
+				throw;
+			}
+		}
+		this.vector4d = native;
+	}
+
+	public unsafe Vector4d()
+	{
+		metaio.Vector4d* native = (metaio.Vector4d*)Module1.@new(16u);
+		if (native != null)
+		{
+			try
+			{
+				native = Module1.aid(native);
+			}
+			catch
+			{
+				Module1.delete((void*)native);
+				throw;
+			}
+		}
+		this.vector4d = native;
+	}
+
+	private unsafe void FreeNative()
+	{
+		Module1.delete((void*)this.vector4d);
+		this.vector4d = null;
+	}
+
+	private void Destroy()
+	{
+		this.FreeNative();
+	}
+
+	public unsafe void setZero()
+	{
+		Module1.aic(this.vector4d);
+	}
+
+	public static unsafe Vector4d operator +(Vector4d lhs, Vector4d rhs)
+	{
+		metaio.Vector4d* right;
+		metaio.Vector4d* left = lhs.vector4d;
+		right = rhs.vector4d;
+		return new Vector4d((float)((double)(*(float*)left) + (double)(*(float*)right)), (float)((double)(*(float*)((byte*)right + 4)) + (double)(*(float*)((byte*)left + 4))), (float)((double)(*(float*)((byte*)right + 8)) + (double)(*(float*)((byte*)left + 8))), (float)((double)(*(float*)((byte*)right + 12)) + (double)(*(float*)((byte*)left + 12))));
+	}
+
+	public static unsafe Vector4d operator -(Vector4d lhs, Vector4d rhs)
+	{
+		metaio.Vector4d* right;
+		metaio.Vector4d* left = lhs.vector4d;
+		right = rhs.vector4d;
+		return new Vector4d((float)((double)(*(float*)left) - (double)(*(float*)right)), (float)((double)(*(float*)((byte*)left + 4)) - (double)(*(float*)((byte*)right + 4))), (float)((double)(*(float*)((byte*)left + 8)) - (double)(*(float*)((byte*)right + 8))), (float)((double)(*(float*)((byte*)left + 12)) - (double)(*(float*)((byte*)right + 12))));
+	}
+
+	public static unsafe Vector4d operator *(Vector4d lhs, Vector4d rhs)
+	{
+		metaio.Vector4d* right;
+		metaio.Vector4d* left = lhs.vector4d;
+		right = rhs.vector4d;
+		return new Vector4d((float)((double)(*(float*)left) * (double)(*(float*)right)), (float)((double)(*(float*)((byte*)right + 4)) * (double)(*(float*)((byte*)left + 4))), (float)((double)(*(float*)((byte*)right + 8)) * (double)(*(float*)((byte*)left + 8))), (float)((double)(*(float*)((byte*)right + 12)) * (double)(*(float*)((byte*)left + 12))));
+	}
+
+	public static unsafe Vector4d operator /(Vector4d lhs, Vector4d rhs)
+	{
+		metaio.Vector4d* right;
+		metaio.Vector4d* left = lhs.vector4d;
+		right = rhs.vector4d;
+		return new Vector4d((float)((double)(*(float*)left) / (double)(*(float*)right)), (float)((double)(*(float*)((byte*)left + 4)) / (double)(*(float*)((byte*)right + 4))), (float)((double)(*(float*)((byte*)left + 8)) / (double)(*(float*)((byte*)right + 8))), (float)((double)(*(float*)((byte*)left + 12)) / (double)(*(float*)((byte*)right + 12))));
+	}
+
+	public unsafe float dot(ref Vector4d rhs)
+	{
+		return Module1.aib(this.vector4d, rhs.vector4d);
+	}
+
+	public unsafe float squaredNorm()
+	{
+		return Module1.aia(this.vector4d);
+	}
+
+	public unsafe float norm()
+	{
+		return Module1.ahz(this.vector4d);
+	}
+
+	public unsafe bool isNull()
+	{
+		return Module1.ahy(this.vector4d);
+	}
+
+	public unsafe float x
+	{
+		get
+		{
+			return *(float*)this.vector4d;
+		}
+		set
+		{
+			*(float*)this.vector4d = value;
+		}
+	}
+
+	public unsafe float y
+	{
+		get
+		{
+			return *(float*)((byte*)this.vector4d + 4);
+		}
+		set
+		{
+			*(float*)((byte*)this.vector4d + 4) = value;
+		}
+	}
+
+	public unsafe float z
+	{
+		get
+		{
+			return *(float*)((byte*)this.vector4d + 8);
+		}
+		set
+		{
+			*(float*)((byte*)this.vector4d + 8) = value;
+		}
+	}
+
+	public unsafe float w
+	{
+		get
+		{
+			return *(float*)((byte*)this.vector4d + 12);
+		}
+		set
+		{
+			*(float*)((byte*)this.vector4d + 12) = value;
+		}
+	}
+
+	[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
+	protected virtual void Dispose(bool disposing)
+	{
+		if (disposing)
+		{
+			this.Destroy();
+			return;
+		}
+		this.FreeNative();
+	}
+
+	public void Dispose()
+	{
+		this.Dispose(true);
+		GC.SuppressFinalize(this);
+	}
+}
+}
