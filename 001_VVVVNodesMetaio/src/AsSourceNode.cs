@@ -3,7 +3,6 @@ using System;
 using System.ComponentModel.Composition;
 using System.IO;
 
-using VVVV.PluginInterfaces.V1;
 using VVVV.PluginInterfaces.V2;
 using VVVV.Core.Logging;
 using VVVV.Utils.VMath;
@@ -142,7 +141,7 @@ namespace VVVV.Nodes.Metaio
 						pBuffer,
 						FInWidth[0],
 						FInHeight[0],
-						ECOLOR_FORMAT.ECF_A8R8G8B8,
+						ECOLOR_FORMAT.ECF_RGBA8,
 						true,
 						FHDEHost.RealTime,
 						0u);

@@ -2,7 +2,6 @@
 using System;
 using System.ComponentModel.Composition;
 
-using VVVV.PluginInterfaces.V1;
 using VVVV.PluginInterfaces.V2;
 using VVVV.PluginInterfaces.V2.EX9;
 using VVVV.Core.Logging;
@@ -174,11 +173,11 @@ namespace VVVV.Nodes.Metaio
 		{
 			if(FInImage[0] == null) return;
 
-			if(FInImage[0].colorFormat == ECOLOR_FORMAT.ECF_R8G8B8)
+			if(FInImage[0].colorFormat == ECOLOR_FORMAT.ECF_RGB8)
 			{
 				texture.Fill32BitTexInPlace<Info>(info, FillCameraTexture);
 			}
-			else if(FInImage[0].colorFormat == ECOLOR_FORMAT.ECF_A8R8G8B8)
+			else if(FInImage[0].colorFormat == ECOLOR_FORMAT.ECF_RGBA8)
 			{
 				texture.Fill32BitTexInPlace<Info>(info, FillStreamTexture);
 			}

@@ -3,7 +3,6 @@ using System;
 using System.ComponentModel.Composition;
 using System.Collections.Generic;
 
-using VVVV.PluginInterfaces.V1;
 using VVVV.PluginInterfaces.V2;
 using VVVV.Core.Logging;
 using VVVV.Utils.VMath;
@@ -94,7 +93,7 @@ namespace VVVV.Nodes.Metaio
 			metaioSDK = new IMetaioSDKWin32();
 			metaioCallback = new IMetaioSDKCallback();
 
-			metaioSDK.initializeRenderer(0, 0, ESCREEN_ROTATION.ESCREEN_ROTATION_0, ERENDER_SYSTEM.ERENDER_SYSTEM_OPENGL_ES_1_1, IntPtr.Zero);
+			metaioSDK.initializeRenderer(0, 0, ESCREEN_ROTATION.ESCREEN_ROTATION_0, ERENDER_SYSTEM.ERENDER_SYSTEM_OPENGL_ES_2_0, IntPtr.Zero);
 
 			metaioSDK.registerCallback(metaioCallback);
 
@@ -211,7 +210,7 @@ namespace VVVV.Nodes.Metaio
 						FOutTrackingValues[i] = trackingValues[i];
 						
 						//tracking status (still tracked)
-						if(trackingValues[i].state == ETRACKING_STATE.ETS_NORMAL || trackingValues[i].state == ETRACKING_STATE.ETS_EXTRAPOLATED)
+						if(trackingValues[i].state == ETRACKING_STATE.ETS_TRACKING || trackingValues[i].state == ETRACKING_STATE.ETS_EXTRAPOLATED)
 						{
 							trackingIndexList.Add(i);
 						}
@@ -242,7 +241,7 @@ namespace VVVV.Nodes.Metaio
 				getProjectionTransform();
 
 				FOutCameraFrameRate[0] = metaioSDK.getCameraFrameRate();
-				FOutCameraParameters[0] = metaioSDK.getCameraParameters(ECAMERA_TYPE.ECT_FRONT);
+				FOutCameraParameters[0] = metaioSDK.getCameraParameters(ECAMERA_TYPE.ECT_RENDERING_MONO);
 			}
 
 			//temp image update routine into image node
@@ -362,7 +361,7 @@ namespace VVVV.Nodes.Metaio
 				float[] projectionMatrix = new float[16];
 				fixed(float* pMatrix = projectionMatrix)
 				{
-					metaioSDK.getProjectionMatrix(pMatrix, false, ECAMERA_TYPE.ECT_FRONT);
+					metaioSDK.getProjectionMatrix(pMatrix, false, ECAMERA_TYPE.ECT_RENDERING_MONO);
 				}
 				float[] rm = projectionMatrix;
 				Matrix4x4 projectionTransform = new Matrix4x4(rm[0], rm[1], rm[2], rm[3], rm[4], rm[5], rm[6], rm[7], rm[8], rm[9], rm[10], rm[11], rm[12], rm[13], rm[14], rm[15]);

@@ -8,9 +8,7 @@ using VVVV.PluginInterfaces.V2;
 using VVVV.Core.Logging;
 using VVVV.Utils.VColor; 
 using VVVV.Utils.VMath;
-using VVVV.Utils.Win32;
 
-using VVVV.Utils.Streams;
 
 using SlimDX;
 using NorroZo;
@@ -103,7 +101,7 @@ namespace VVVV.Nodes.Metaio
 		    metaioSDK = new IMetaioSDKWin32();
 		    metaioCallback = new IMetaioSDKCallback();
 		    
-		    metaioSDK.initializeRenderer(0, 0, ESCREEN_ROTATION.ESCREEN_ROTATION_0, ERENDER_SYSTEM.ERENDER_SYSTEM_AUTO, IntPtr.Zero);
+		    metaioSDK.initializeRenderer(0, 0, ESCREEN_ROTATION.ESCREEN_ROTATION_0, ERENDER_SYSTEM.ERENDER_SYSTEM_OPENGL_ES_2_0, IntPtr.Zero);
             
             metaioSDK.registerCallback(metaioCallback);
             
@@ -245,7 +243,7 @@ namespace VVVV.Nodes.Metaio
                     for(int i=0; i<metaioTrackingList.Count; i++)
                     {
                         FOutTrackingValues[i] = metaioTrackingList[i];
-                        if(metaioTrackingList[i].state == ETRACKING_STATE.ETS_NORMAL || metaioTrackingList[i].state == ETRACKING_STATE.ETS_EXTRAPOLATED)
+                        if(metaioTrackingList[i].state == ETRACKING_STATE.ETS_TRACKING || metaioTrackingList[i].state == ETRACKING_STATE.ETS_EXTRAPOLATED)
                         {
                             trackingIndexList.Add(i);
                         }
@@ -274,7 +272,7 @@ namespace VVVV.Nodes.Metaio
             
                 FOutCameraFrameRate[0] = metaioSDK.getCameraFrameRate();
             
-                FOutCameraParameters[0] = metaioSDK.getCameraParameters(ECAMERA_TYPE.ECT_RIGHT);
+                FOutCameraParameters[0] = metaioSDK.getCameraParameters(ECAMERA_TYPE.ECT_RENDERING_STEREO_RIGHT);
 		    }
 		    
 		    FOutImage[0] = metaioImage;
@@ -415,7 +413,7 @@ namespace VVVV.Nodes.Metaio
                 float[] v = new float[16];
                 
                 fixed(float* p = v)
-                    metaioSDK.getProjectionMatrix(p, false, ECAMERA_TYPE.ECT_RIGHT);
+                    metaioSDK.getProjectionMatrix(p, false, ECAMERA_TYPE.ECT_RENDERING_STEREO_RIGHT);
 
                 Matrix4x4 m = new Matrix4x4(v[0], v[1], v[2], v[3], v[4], v[5], v[6], v[7], v[8], v[9], v[10], v[11], v[12], v[13], v[14], v[15]);
                 

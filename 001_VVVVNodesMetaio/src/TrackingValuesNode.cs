@@ -6,9 +6,7 @@ using VVVV.PluginInterfaces.V2;
 using VVVV.Core.Logging;
 using VVVV.Utils.VColor; 
 using VVVV.Utils.VMath;
-using VVVV.Utils.Win32;
 
-using VVVV.Utils.Streams;
 
 using SlimDX;
 using NorroZo;
@@ -104,7 +102,7 @@ namespace VVVV.Nodes.Metaio
                     FOutID[i] = FInTrackingValues[i].coordinateSystemID;
                     FOutName[i] = FInTrackingValues[i].cosName;
                     
-                    if(FInTrackingValues[i].state == ETRACKING_STATE.ETS_NORMAL || FInTrackingValues[i].state == ETRACKING_STATE.ETS_EXTRAPOLATED)
+                    if(FInTrackingValues[i].state == ETRACKING_STATE.ETS_TRACKING || FInTrackingValues[i].state == ETRACKING_STATE.ETS_EXTRAPOLATED)
                     {
                         FOutTracking[i] = true;
                     }

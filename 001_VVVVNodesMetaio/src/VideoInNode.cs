@@ -8,9 +8,7 @@ using VVVV.PluginInterfaces.V2;
 using VVVV.Core.Logging;
 using VVVV.Utils.VColor; 
 using VVVV.Utils.VMath;
-using VVVV.Utils.Win32;
 
-using VVVV.Utils.Streams;
 
 using SlimDX;
 using NorroZo;

@@ -166,14 +166,21 @@ namespace NorroZo
             get { return camera->index; }
         }
 
+        public string friendlyName
+        {
+            get { return NorroZo.Module1.zh(NorroZo.Module1.afa(&camera->friendlyName)); }
+        }
+
         public Vector2di resolution
         {
+            set { camera->resolution.x = value.x; camera->resolution.y = value.y; }
             get { return new Vector2di(camera->resolution.x, camera->resolution.y); }
         }
 
 
         public Vector2d fps
         {
+            set { camera->fps.x = value.x; camera->fps.y = value.y; }
             get { return new Vector2d(camera->fps.x, camera->fps.y); }
         }
 

@@ -158,6 +158,15 @@ namespace NorroZo
   
 
         #region IDisposable
+        private void _DefaultCleanup()
+        {
+            if (!isPointer)
+            {
+                NorroZo.Module1.delete((void*)m_geometry);
+            }
+            m_geometry = (metaio.IGeometry*)0;
+        }
+
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
         protected virtual void Dispose(bool disposing)
         {

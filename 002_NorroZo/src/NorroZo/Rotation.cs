@@ -169,6 +169,12 @@ public class Rotation : IDisposable
 		Module1.aha(this.rotation, quaternion.vector4d);
 	}
 
+	public unsafe Vector4d getQuaternion()
+	{
+		metaio.Vector4d quaternion = Module1.Rotation_getQuaternion(this.rotation);
+		return new Vector4d(quaternion.x, quaternion.y, quaternion.z, quaternion.w);
+	}
+
 	public unsafe void setNoRotation()
 	{
 		Module1.ags(this.rotation);

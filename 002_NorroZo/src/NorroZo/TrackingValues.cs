@@ -154,8 +154,20 @@ public class TrackingValues : IDisposable
 		}
 	}
 
+	public unsafe Vector3d translation
+	{
+		get
+		{
+			return new Vector3d(this.trackingValues->translation.x, this.trackingValues->translation.y, this.trackingValues->translation.z);
+		}
+	}
+
 	public unsafe Rotation rotation
 	{
+		get
+		{
+			return new Rotation(&this.trackingValues->rotation);
+		}
 		set
 		{
 			Module1.ahh((metaio.Rotation*)((byte*)this.trackingValues + 16), value.rotation);
@@ -219,6 +231,14 @@ public class TrackingValues : IDisposable
 		set
 		{
 			*(int*)((byte*)this.trackingValues + 128) = value;
+		}
+	}
+
+	public unsafe string cosName
+	{
+		get
+		{
+			return Module1.zh(Module1.afa(&this.trackingValues->cosName));
 		}
 	}
 

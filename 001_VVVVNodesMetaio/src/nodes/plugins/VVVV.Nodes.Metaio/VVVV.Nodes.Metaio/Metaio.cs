@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.ComponentModel.Composition;
 using System.Windows.Forms;
 
-using VVVV.PluginInterfaces.V1;
 using VVVV.PluginInterfaces.V2;
 using VVVV.Utils.VColor;
 using VVVV.Utils.VMath;
@@ -44,7 +43,7 @@ namespace VVVV.Nodes.Metaio
 		ISpread<string> FInGeometryFile;
 		
 		[Input("Init", IsSingle = true, IsBang = true)]
-		ISpread<bool> FInInit;
+		IDiffSpread<bool> FInInit;
 		
 		[Input("Init2", IsSingle = true, IsBang = true)]
 		ISpread<bool> FInInit2;
@@ -127,14 +126,14 @@ namespace VVVV.Nodes.Metaio
 				FLogger.Log(LogType.Debug, v4.x+","+ v4.y);
 				FLogger.Log(LogType.Debug, (v2==v3).ToString());
 				FLogger.Log(LogType.Debug, (v2!=v3).ToString());
-				FLogger.Log(LogType.Debug, (v1<v2).ToString());
+				FLogger.Log(LogType.Debug, Vector2d.op_LessThan(v1, v2).ToString());
 			}
 
             if (FInInit.IsChanged)
             {
                 if (FInInit[0])
                 {
-                    metaioSDK.initializeRenderer(Width, Height, ESCREEN_ROTATION.ESCREENROTATION_0, (ERENDER_SYSTEM)3, this.Handle);
+                    metaioSDK.initializeRenderer(Width, Height, ESCREEN_ROTATION.ESCREEN_ROTATION_0, (ERENDER_SYSTEM)3, this.Handle);
 
                     metaioSDK.registerCallback(metaioCallback);
 

@@ -116,6 +116,18 @@ namespace NorroZo
 			}        
 		}
 
+		internal unsafe ImageStruct(global::metaio.ImageStruct* cameraFrame)
+		{
+			isPointer = false;
+			imageStruct = (global::metaio.ImageStruct*)Module1.@new(64U);
+			*imageStruct = *cameraFrame;
+			UInt32 size = Module1.aft(cameraFrame);
+			copiedBuffer = (Byte*)Module1.@new(size);
+			if (cameraFrame->buffer != null)
+				Buffer.MemoryCopy(cameraFrame->buffer, copiedBuffer, size, size);
+			imageStruct->buffer = copiedBuffer;
+		}
+
 		 void destruct()
 		{
 			freeResources();
