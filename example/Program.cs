@@ -6,6 +6,7 @@ using System.IO;
 using System.Linq;
 using System.Windows.Forms;
 using NorroZo;
+using SlimDX.Direct3D9;
 using VVVV.Hosting;
 using VVVV.Nodes.Metaio;
 using VVVV.PluginInterfaces.V2;
@@ -111,11 +112,11 @@ static class Program
 		ImageStruct image = slice as ImageStruct;
 		Source source = slice as Source;
 		TrackingValues values = slice as TrackingValues;
-		ITextureResource texture = slice as ITextureResource;
+		Texture texture = (slice as ITextureResource)?.GetTexture(host.Device);
 		if (image != null) return image.width + "x" + image.height + " " + image.colorFormat;
 		if (source != null) return source.type + (source.camera == null ? "" : " " + source.camera.friendlyName + " " + source.camera.resolution.x + "x" + source.camera.resolution.y);
 		if (values != null) return "COS " + values.coordinateSystemID + " " + values.state;
-		if (texture != null) return "texture " + texture.GetTexture(host.Device).Width + "x" + texture.GetTexture(host.Device).Height;
+		if (texture != null) return "texture " + texture.Width + "x" + texture.Height;
 		return slice == null ? "null" : slice.ToString();
 	}
 }

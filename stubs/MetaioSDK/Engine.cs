@@ -156,13 +156,14 @@ namespace raltenix
 			return lastFrameTime > firstFrameTime ? (float)((frames - 1) / (lastFrameTime - firstFrameTime)) : 0;
 		}
 
-		int frameWidth { get { return (camera.resolution.x > 0 ? camera.resolution.x : 320) / Math.Max(camera.downsample, 1); } }
-		int frameHeight { get { return (camera.resolution.y > 0 ? camera.resolution.y : 240) / Math.Max(camera.downsample, 1); } }
+		int cameraWidth { get { return camera.resolution.x > 0 ? camera.resolution.x : 320; } }
+		int cameraHeight { get { return camera.resolution.y > 0 ? camera.resolution.y : 240; } }
+		int downsample { get { return Math.Max(camera.downsample, 1); } }
 
 		internal string getCameraParameters()
 		{
 			if (!cameraRunning) return "";
-			return "resolution " + frameWidth * Math.Max(camera.downsample, 1) + "x" + frameHeight * Math.Max(camera.downsample, 1)
+			return "resolution " + cameraWidth + "x" + cameraHeight
 				+ ", fps " + camera.fps.x + "-" + camera.fps.y + ", downsample " + camera.downsample;
 		}
 
@@ -173,7 +174,7 @@ namespace raltenix
 			if (cameraRunning)
 			{
 				ImageStruct blank;
-				setFrame(Module1.afs(&blank, null, frameWidth, frameHeight, metaio.common.ECOLOR_FORMAT.ECF_RGB8, true, now, 0, 0));
+				setFrame(Module1.afs(&blank, null, cameraWidth / downsample, cameraHeight / downsample, metaio.common.ECOLOR_FORMAT.ECF_RGB8, true, now, 0, 0));
 			}
 			if (frame == null) return;
 			if (frameRequested && callback != null)
