@@ -87,6 +87,12 @@ public unsafe class NodeTests
 		host.Input<bool>(videoIn, "Property Page")[0] = true;
 		host.Frame();
 		Assert.Equal(800, source.camera.resolution.x);
+
+		MetaioNode metaio = metaioOn(videoIn, trackingFile);
+		host.Frame();
+		host.Disconnect(videoIn, "Source", metaio, "Source");
+		host.Frame();
+		Assert.NotSame(source, host.Output<Source>(videoIn, "Source")[0]);
 	}
 
 	[Fact]
@@ -109,6 +115,18 @@ public unsafe class NodeTests
 		Assert.Equal(new object[] { 2, 1, ECOLOR_FORMAT.ECF_RGBA8 }, new object[] { image.width, image.height, image.colorFormat });
 		Assert.Equal(new byte[] { 10, 20, 30, 255, 40, 50, 60, 128 }, Enumerable.Range(0, 8).Select(i => image.buffer[i]));
 		Assert.Equal(new[] { 1, 2 }, slices<int>(metaio, "ID"));
+
+		ImageStruct disposed = source.imageStruct;
+		host.Disconnect(asSource, "Source", metaio, "Source");
+		host.Input<Stream>(asSource, "Input")[0] = new MemoryStream(new byte[8]);
+		host.Frame();
+		Assert.Same(disposed, source.imageStruct);
+		Assert.True(disposed.imageStruct == null);
+		host.Connect(asSource, "Source", metaio, "Source");
+		host.Frame();
+		Assert.NotSame(source, source = host.Output<Source>(asSource, "Source")[0]);
+		Assert.Equal(SourceType.Stream, source.type);
+		Assert.NotNull(source.imageStruct);
 
 		host.Input<Stream>(asSource, "Input")[0] = new MemoryStream(new byte[12]);
 		host.Frame();
@@ -174,7 +192,8 @@ public unsafe class NodeTests
 	[Fact]
 	public void MetaioTracksACameraWithATrackingFile()
 	{
-		MetaioNode metaio = metaioOn(host.Create<VideoInNode>(), trackingFile);
+		VideoInNode videoIn = host.Create<VideoInNode>();
+		MetaioNode metaio = metaioOn(videoIn, trackingFile);
 		host.Frame();
 		host.Frame();
 
@@ -188,6 +207,19 @@ public unsafe class NodeTests
 		Assert.True(slices<float>(metaio, "FrameRate")[0] > 0);
 		Assert.Contains("stand-in", slices<string>(metaio, "SDK Version")[0]);
 		Assert.Equal("resolution 320x240, fps 0-0, downsample 1", slices<string>(metaio, "Camera Parameters")[0]);
+
+		host.Disconnect(videoIn, "Source", metaio, "Source");
+		host.Frame();
+		host.Frame();
+		Assert.False(engineOf(metaio).cameraRunning);
+		Assert.Same(image, host.Output<ImageStruct>(metaio, "Image")[0]);
+		host.Connect(videoIn, "Source", metaio, "Source");
+		host.Frame();
+		Assert.True(engineOf(metaio).cameraRunning);
+		image = host.Output<ImageStruct>(metaio, "Image")[0];
+		host.Frame();
+		Assert.NotSame(image, image = host.Output<ImageStruct>(metaio, "Image")[0]);
+		Assert.All(slices<TrackingValues>(metaio, "Tracking Values"), v => Assert.Equal(image.timestamp, v.timestampInSeconds));
 	}
 
 	[Fact]

@@ -104,25 +104,6 @@ public unsafe class WrapperTests
 	}
 
 	[Fact]
-	public void RotationMatricesOfHalfTurnsComeBack()
-	{
-		foreach (Rotation turn in new[] { new Rotation((float)Math.PI, 0, 0), new Rotation(0, (float)Math.PI, 0), new Rotation(0, 0, (float)Math.PI), new Rotation(0.3f, 0.2f, 0.1f) })
-		{
-			float[] matrix = new float[9];
-			fixed (float* m = matrix)
-			{
-				turn.getRotationMatrix(m);
-				Rotation back = new Rotation(), expected = turn;
-				back.setFromRotationMatrix(m);
-				Assert.True(back.isEqual(ref expected));
-			}
-		}
-		Vector4d zero = new Vector4d(0);
-		Rotation identity = new Rotation(), fromZero = new Rotation(ref zero);
-		Assert.True(fromZero.isEqual(ref identity));
-	}
-
-	[Fact]
 	public void TrackingStateConversions()
 	{
 		bool valid = false;

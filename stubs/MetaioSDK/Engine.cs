@@ -58,7 +58,7 @@ namespace raltenix
 
 		internal readonly Camera[] cameras = new Camera[2];
 		Camera camera;
-		bool cameraRunning;
+		internal bool cameraRunning;
 		ImageStruct* frame;
 		internal bool frameRequested, paused, backgroundProcessing;
 		int frames;

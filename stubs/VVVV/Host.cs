@@ -1,5 +1,5 @@
 // Stand-in for vvvv, the host program (it can't be had here). It does vvvv's part for plug-in nodes:
-// creates a node, fills its pins and imports, connects an output to an input, runs frames and renders
+// creates a node, fills its pins and imports, connects an output to an input and disconnects it, runs frames and renders
 // texture resources on a stand-in device.
 using System;
 using System.Collections.Generic;
@@ -95,6 +95,14 @@ namespace VVVV.Hosting
 			Pin source = find(from).outputs[output];
 			links.Add(Tuple.Create(source, find(to).inputs[input]));
 			source.OnConnected();
+		}
+
+		public void Disconnect(object from, string output, object to, string input)
+		{
+			Pin source = find(from).outputs[output], target = find(to).inputs[input];
+			links.RemoveAll(l => l.Item1 == source && l.Item2 == target);
+			target.Unconnect();
+			source.OnDisconnected();
 		}
 
 		/// <summary>

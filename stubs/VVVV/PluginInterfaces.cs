@@ -87,6 +87,14 @@ namespace VVVV.PluginInterfaces.V2
 		{
 			Connected?.Invoke(this, new PinConnectionEventArgs());
 		}
+
+		internal void OnDisconnected()
+		{
+			Disconnected?.Invoke(this, new PinConnectionEventArgs());
+		}
+
+		/// <summary>Back to an unconnected pin's state: one slice holding the type's default, marked changed.</summary>
+		internal abstract void Unconnect();
 	}
 
 	/// <summary>A spread of slices; an index wraps modulo the slice count. Setting a slice to another value marks it changed.</summary>
@@ -120,6 +128,13 @@ namespace VVVV.PluginInterfaces.V2
 		int wrap(int index)
 		{
 			return (index % slices.Count + slices.Count) % slices.Count;
+		}
+
+		internal override void Unconnect()
+		{
+			SliceCount = 1;
+			this[0] = default(T);
+			IsChanged = true;
 		}
 
 		public override object GetSlice(int index) { return this[index]; }
