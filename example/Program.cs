@@ -14,7 +14,7 @@ using VVVV.PluginInterfaces.V2.EX9;
 
 static class Program
 {
-	const string Usage = "usage: Example camera TRACKINGFILE [DRIVER WIDTH HEIGHT] | stream RAWFILE WIDTH HEIGHT TRACKINGFILE | instant 2D|3D | gl";
+	const string Usage = "usage: Example camera TRACKINGFILE [DRIVER WIDTH HEIGHT] | stream RAWFILE WIDTH HEIGHT TRACKINGFILE | instant 2D|3D | gl [TRACKINGFILE]";
 
 	static int Main(string[] args)
 	{
@@ -41,8 +41,8 @@ static class Program
 			case "instant" when args.Length == 2 && (args[1] == "2D" || args[1] == "3D"):
 				instant(host, args[1] == "2D" ? TrackingModeEnum.INSTANT_2D : TrackingModeEnum.INSTANT_3D);
 				return 0;
-			case "gl" when args.Length == 1:
-				gl(host);
+			case "gl" when args.Length <= 2:
+				gl(host, args.Length == 2 ? args[1] : "");
 				return 0;
 			default:
 				Console.Error.WriteLine(Usage);
@@ -81,9 +81,10 @@ static class Program
 	}
 
 	/// <summary>MetaioGL in a window: Init, then Bang, then the window resized.</summary>
-	static void gl(Host host)
+	static void gl(Host host, string trackingFile)
 	{
 		MetaioGLNode gl = host.Create<MetaioGLNode>();
+		host.Input<string>(gl, "Tracking File")[0] = trackingFile;
 		using (Form window = new Form { ClientSize = gl.Size })
 		{
 			window.Controls.Add(gl);

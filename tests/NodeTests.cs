@@ -87,12 +87,20 @@ public unsafe class NodeTests
 		host.Input<bool>(videoIn, "Property Page")[0] = true;
 		host.Frame();
 		Assert.Equal(800, source.camera.resolution.x);
+		host.Input<EnumEntry>(videoIn, "Driver")[0] = drivers[0];
+		host.Frame();
+		Assert.Equal(0, (source = host.Output<Source>(videoIn, "Source")[0]).camera.index);
 
 		MetaioNode metaio = metaioOn(videoIn, trackingFile);
 		host.Frame();
 		host.Disconnect(videoIn, "Source", metaio, "Source");
 		host.Frame();
 		Assert.NotSame(source, host.Output<Source>(videoIn, "Source")[0]);
+
+		VideoInNode noCamera = host.Create<VideoInNode>();
+		((List<Camera>)typeof(VideoInNode).GetField("cameras", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(noCamera)).Clear();
+		host.Frame();
+		Assert.Null(host.Output<Source>(noCamera, "Source")[0]);
 	}
 
 	[Fact]
@@ -101,7 +109,9 @@ public unsafe class NodeTests
 		AsSourceNode asSource = host.Create<AsSourceNode>();
 		host.Input<int>(asSource, "Width")[0] = 2;
 		host.Input<int>(asSource, "Height")[0] = 1;
-		host.Input<Stream>(asSource, "Input")[0] = new MemoryStream(new byte[] { 255, 10, 20, 30, 128, 40, 50, 60 });
+		MemoryStream written = new MemoryStream();
+		written.Write(new byte[] { 255, 10, 20, 30, 128, 40, 50, 60 }, 0, 8);
+		host.Input<Stream>(asSource, "Input")[0] = written;
 		host.Frame();
 		Assert.Null(host.Output<Source>(asSource, "Source")[0]);
 
@@ -170,9 +180,11 @@ public unsafe class NodeTests
 	[Fact]
 	public void ImageTurnsCameraAndStreamImagesIntoTextures()
 	{
-		ImageNode node = host.Create<ImageNode>();
+		ImageNode node = host.Create<ImageNode>(), empty = host.Create<ImageNode>();
+		host.Input<ImageStruct>(empty, "Image").SliceCount = 0;
 		host.Frame();
 		Assert.Equal(new object[] { 0, 0, false, new Vector4D(0) }, new object[] { slices<int>(node, "Width")[0], slices<int>(node, "Height")[0], slices<bool>(node, "HasROI")[0], slices<Vector4D>(node, "ROI")[0] });
+		Assert.Equal(0, slices<int>(empty, "Width")[0]);
 
 		ImageStruct stream = frameOf(new byte[] { 10, 20, 30, 255, 40, 50, 60, 128 }, 2, 1, ECOLOR_FORMAT.ECF_RGBA8);
 		stream.setRegionOfInterest(0, 0, 1, 1);
@@ -220,6 +232,18 @@ public unsafe class NodeTests
 		host.Frame();
 		Assert.NotSame(image, image = host.Output<ImageStruct>(metaio, "Image")[0]);
 		Assert.All(slices<TrackingValues>(metaio, "Tracking Values"), v => Assert.Equal(image.timestamp, v.timestampInSeconds));
+		switchToStream(videoIn, metaio);
+	}
+
+	/// <summary>Switches the node's source from the camera to a stream in one frame: the camera stops.</summary>
+	void switchToStream(VideoInNode videoIn, object node)
+	{
+		AsSourceNode asSource = host.Create<AsSourceNode>();
+		host.Input<Stream>(asSource, "Input")[0] = new MemoryStream(new byte[4]);
+		host.Disconnect(videoIn, "Source", node, "Source");
+		host.Connect(asSource, "Source", node, "Source");
+		host.Frame();
+		Assert.False(engineOf(node).cameraRunning);
 	}
 
 	[Fact]
@@ -232,7 +256,12 @@ public unsafe class NodeTests
 		Assert.Empty(slices<TrackingValues>(metaio, "Tracking Values"));
 		Assert.Null(host.Output<ImageStruct>(metaio, "Image")[0]);
 
+		host.Input<bool>(metaio, "Enabled")[0] = false;
 		host.Input<string>(metaio, "Tracking File")[0] = SdkTests.TrackingFile("<COS><Name>C</Name></COS>");
+		host.Frame();
+		host.Frame();
+		Assert.Empty(slices<TrackingValues>(metaio, "Tracking Values"));
+		host.Input<bool>(metaio, "Enabled")[0] = true;
 		host.Frame();
 		host.Frame();
 		Assert.Equal(new[] { "C" }, slices<TrackingValues>(metaio, "Tracking Values").Select(v => v.cosName));
@@ -276,9 +305,9 @@ public unsafe class NodeTests
 		Assert.Equal(2, projection[5] / projection[0], 4);
 	}
 
-	InstantTrackingNode instantOn(TrackingModeEnum mode)
+	InstantTrackingNode instantOn(TrackingModeEnum mode, VideoInNode videoIn = null)
 	{
-		VideoInNode videoIn = host.Create<VideoInNode>();
+		videoIn = videoIn ?? host.Create<VideoInNode>();
 		InstantTrackingNode instant = host.Create<InstantTrackingNode>();
 		host.Input<TrackingModeEnum>(instant, "Tracking Mode")[0] = mode;
 		host.Input<bool>(instant, "Enabled")[0] = true;
@@ -321,19 +350,22 @@ public unsafe class NodeTests
 	[Fact]
 	public void InstantTrackingEnabledPausesAndResumes()
 	{
-		InstantTrackingNode instant = instantOn(TrackingModeEnum.INSTANT_3D);
+		VideoInNode videoIn = host.Create<VideoInNode>();
+		InstantTrackingNode instant = instantOn(TrackingModeEnum.INSTANT_3D, videoIn);
 		host.Input<bool>(instant, "Enabled")[0] = false;
 		host.Frame();
 		Assert.True(engineOf(instant).paused);
 		host.Input<bool>(instant, "Enabled")[0] = true;
 		host.Frame();
 		Assert.False(engineOf(instant).paused);
+		switchToStream(videoIn, instant);
 	}
 
 	[Fact]
 	public void MetaioGLInitRendersInItsWindowBangLogsAndResizeResizes()
 	{
 		MetaioGLNode gl = host.Create<MetaioGLNode>();
+		host.Input<string>(gl, "Tracking File")[0] = trackingFile;
 		using (Form window = new Form())
 		{
 			window.Controls.Add(gl);
@@ -342,13 +374,14 @@ public unsafe class NodeTests
 			raltenix.Engine engine = engineOf(gl);
 			Assert.True(engine.window == (HWND__*)gl.Handle);
 			Assert.Equal(new[] { 400, 300 }, new[] { engine.width, engine.height });
-			Assert.Contains("Error: Failed to load tracking configuration\n", init.Replace("\r", ""));
+			Assert.DoesNotContain("Failed to load tracking configuration", init);
 			host.Input<bool>(gl, "Bang")[0] = true;
 			string bang = log(host.Frame);
-			Assert.Equal(new[] { "1,2", "3,4", "-1,0", "-2,-2", "4,8", "16,32", "4,8", "False", "True" },
+			Assert.Equal(new[] { "1,2", "3,4", "-1,0", "-2,-2", "4,8", "16,32", "4,8", "True", "False" },
 				bang.Split('\n').Where(l => l.StartsWith("Debug: ")).Select(l => l.Substring(7).Trim()).Take(9));
 			Assert.Contains("Debug: onSDKReady()", init + bang);
 			Assert.True(engine.getCameraFrameRate() > 0);
+			Assert.Equal(2, engine.tracked.Length);
 			gl.Size = new System.Drawing.Size(640, 480);
 			Assert.Equal(new[] { 640, 480 }, new[] { engine.width, engine.height });
 		}

@@ -25,11 +25,15 @@ public unsafe class WrapperTests
 		Assert.False(a.isNull());
 		Assert.True(new Vector2d().isNull());
 		Assert.True(new Vector2d(0).isNull());
+		Assert.True(a == new Vector2d(3, 4) && !(a != new Vector2d(3, 4)));
+		Assert.True(a != b && a != null && (Vector2d)null == null);
 	}
 
 	[Fact]
-	public void Vector2diNullTest()
+	public void Vector2diNullTestAndEquality()
 	{
+		Assert.True(new Vector2di(0, 1) == new Vector2di(0, 1) && new Vector2di(0, 1) != new Vector2di(1, 0));
+		Assert.False(new Vector2di(0, 1) == null);
 		Assert.True(new Vector2di(0).isNull());
 		Assert.False(new Vector2di(0, 1).isNull());
 		Assert.Equal(7, new Vector2di(7).y);
@@ -46,6 +50,8 @@ public unsafe class WrapperTests
 		Assert.Equal(23, a.dot(ref b));
 		Assert.Equal(49, a.squaredNorm());
 		Assert.Equal(7, a.norm());
+		Assert.True(Vector3d.op_Equality(a, new Vector3d(2, 3, 6)));
+		Assert.False(Vector3d.op_Equality(a, b));
 		Assert.Equal(new float[] { 2f / 7, 3f / 7, 6f / 7 }, values(a.normalize()));
 		Assert.Equal(1, a.norm(), 5);
 		Vector3d zero = new Vector3d(0);
@@ -158,6 +164,7 @@ public unsafe class WrapperTests
 		fixed (byte* p = pixels)
 		{
 			ImageStruct image = new ImageStruct(p, 4, 2, ECOLOR_FORMAT.ECF_RGB8, true, 1.25, 0u);
+			Assert.True(image.buffer == p);
 			Assert.Equal(new object[] { 4, 2, ECOLOR_FORMAT.ECF_RGB8, true, 1.25, false }, new object[] { image.width, image.height, image.colorFormat, image.originIsUpperLeft, image.timestamp, image.hasRegionOfInterest });
 			Assert.Equal(24u, image.getBufferSize());
 			image.setRegionOfInterest(1, 0, 3, 2);
@@ -186,6 +193,9 @@ public unsafe class WrapperTests
 			}
 			Assert.Equal(0, new ImageStruct(p, 64, 64, ECOLOR_FORMAT.ECF_YUY2, true, 0, 0u).compress(90).length);
 			ByteBuffer jpeg = new ImageStruct(p, 64, 64, ECOLOR_FORMAT.ECF_RGB8, true, 0, 0u).compress(90);
+			int length = jpeg.length;
+			jpeg.Dispose();
+			Assert.Equal(length, jpeg.length);
 			jpeg.release();
 			Assert.Equal(0, jpeg.length);
 		}

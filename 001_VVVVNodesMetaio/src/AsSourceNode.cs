@@ -66,6 +66,9 @@ namespace VVVV.Nodes.Metaio
 				if(!this.disposed)
 				{
 					this.disposed = true;
+					FOutSource.Connected -= OnSourceConnected;
+					FOutSource.Disconnected -= OnSourceDisconnected;
+					if(source != null && source.imageStruct != null) source.imageStruct.Dispose();
 				}
 			}
 		}
@@ -126,6 +129,7 @@ namespace VVVV.Nodes.Metaio
 
 			if(FInStream[0].Length == this.length)
 			{
+				FInStream[0].Position = 0;
 				FInStream[0].Read(srcBuffer, 0, this.length);
 				
 				for(int i = 0; i < this.length - 3; i = i + 4)

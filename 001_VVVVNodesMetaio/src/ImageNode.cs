@@ -76,6 +76,7 @@ namespace VVVV.Nodes.Metaio
 				if(!this.disposed)
 				{
 					this.disposed = true;
+					FTextureOut.ResizeAndDispose(0, CreateTextureResource);
 				}
 			}
 		}
@@ -139,7 +140,7 @@ namespace VVVV.Nodes.Metaio
 		TextureResource<Info> CreateTextureResource()
 		{
 			int w, h;
-			if(FInImage[0] != null)
+			if(FInImage.SliceCount > 0 && FInImage[0] != null)
 			{
 				w = FInImage[0].width;
 				h = FInImage[0].height;
@@ -171,7 +172,7 @@ namespace VVVV.Nodes.Metaio
 		
 		void UpdateTexture(Info info, Texture texture)
 		{
-			if(FInImage[0] == null) return;
+			if(FInImage.SliceCount == 0 || FInImage[0] == null) return;
 
 			if(FInImage[0].colorFormat == ECOLOR_FORMAT.ECF_RGB8)
 			{

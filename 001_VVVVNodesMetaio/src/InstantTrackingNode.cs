@@ -278,6 +278,7 @@ namespace VVVV.Nodes.Metaio
 
 		private void createSource(Source source)
 		{
+			if(isSourceReady) destroySource();
 			if(source.type == SourceType.Camera)
 			{
 				metaioSDK.startCamera(source.camera);

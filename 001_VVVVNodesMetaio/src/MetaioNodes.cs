@@ -210,7 +210,7 @@ namespace VVVV.Nodes.Metaio
 		        }
 		        else
 		        {
-		            if(isSourceReady && isTrackingReady)
+		            if(!isPaused)
 		            {
 		                metaioSDK.pause();
 		                isPaused = true;
@@ -331,6 +331,7 @@ namespace VVVV.Nodes.Metaio
 		
 		private void createSource(Source source)
 		{
+		    if(isSourceReady) destroySource();
 		    if(source.type == SourceType.Camera)
 		    {
 		        metaioSDK.startCamera(source.camera);

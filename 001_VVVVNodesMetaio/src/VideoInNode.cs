@@ -114,7 +114,7 @@ namespace VVVV.Nodes.Metaio
 		
 		public void Evaluate(int SpreadMax)
 		{
-		    if(source == null && FInDriver.SliceCount > 0)
+		    if((source == null || FInDriver.IsChanged) && FInDriver.SliceCount > 0 && cameras.Count > 0)
 		    {
 		        CreateSource();
 		    }

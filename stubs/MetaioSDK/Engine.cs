@@ -137,7 +137,7 @@ namespace raltenix
 		{
 			if (frame != null)
 			{
-				Module1.free(frame->buffer);
+				Module1.delete(frame->buffer);
 				Module1.delete(frame);
 				frame = null;
 			}

@@ -56,6 +56,8 @@ namespace NorroZo
 
 		public static void delete(void* memory) { Marshal.FreeHGlobal((IntPtr)memory); }
 
+		public static void* malloc(uint size) { return (void*)Marshal.AllocHGlobal((int)size); }
+
 		public static void free(void* memory) { Marshal.FreeHGlobal((IntPtr)memory); }
 
 		public static sbyte* afa(String* s) { return s->str != null ? s->str : empty; }

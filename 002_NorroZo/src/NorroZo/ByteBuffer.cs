@@ -41,9 +41,9 @@ namespace NorroZo
 
         private void deleteObject()
         {
-            release();
             if (!isPointer)
             {
+                release();
                 NorroZo.Module1.delete((void*)byteBuffer);
                 byteBuffer = (metaio.ByteBuffer*)0;
             }

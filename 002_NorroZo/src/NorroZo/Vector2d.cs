@@ -63,6 +63,11 @@ namespace NorroZo
             vector2d = (metaio.Vector2d*)0;
         }
 
+        ~Vector2d()
+        {
+            Dispose(false);
+        }
+
         #endregion
 
         #region Arithmetic operators
@@ -120,17 +125,18 @@ namespace NorroZo
 
         public static bool operator==(Vector2d lhs, Vector2d rhs)
         {
-            return (lhs.vector2d == rhs.vector2d);
+            if ((object)lhs == null || (object)rhs == null) return ((object)lhs == (object)rhs);
+            return (lhs.vector2d->x == rhs.vector2d->x && lhs.vector2d->y == rhs.vector2d->y);
         }
 
         public static bool operator!=(Vector2d lhs, Vector2d rhs)
         {
-            return (lhs.vector2d != rhs.vector2d);
+            return !(lhs == rhs);
         }
 
         public static bool op_LessThan(Vector2d lhs, Vector2d rhs)
         {
-            return (lhs.vector2d < rhs.vector2d);
+            return (lhs.vector2d->x < rhs.vector2d->x || (lhs.vector2d->x == rhs.vector2d->x && lhs.vector2d->y < rhs.vector2d->y));
         }
 
 
@@ -241,6 +247,11 @@ namespace NorroZo
             vector2di = (metaio.Vector2di*)0;
         }
 
+        ~Vector2di()
+        {
+            Dispose(false);
+        }
+
         #endregion
         
         #region functions
@@ -256,12 +267,13 @@ namespace NorroZo
 
         public static bool operator==(Vector2di lhs, Vector2di rhs)
         {
-            return (lhs.vector2di == rhs.vector2di);
+            if ((object)lhs == null || (object)rhs == null) return ((object)lhs == (object)rhs);
+            return (lhs.vector2di->x == rhs.vector2di->x && lhs.vector2di->y == rhs.vector2di->y);
         }
 
         public static bool operator!=(Vector2di lhs, Vector2di rhs)
         {
-            return (lhs.vector2di != rhs.vector2di);
+            return !(lhs == rhs);
         }
 
         #endregion

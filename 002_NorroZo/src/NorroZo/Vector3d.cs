@@ -63,6 +63,11 @@ namespace NorroZo
             vector3d = (metaio.Vector3d*)0;
         }
 
+        ~Vector3d()
+        {
+            Dispose(false);
+        }
+
         #endregion
 
         public void setZero()
@@ -126,12 +131,14 @@ namespace NorroZo
 
         public static bool op_LessThan(Vector3d lhs, Vector3d rhs)
         {
-            return (lhs.vector3d < rhs.vector3d);
+            if (lhs.vector3d->x != rhs.vector3d->x) return (lhs.vector3d->x < rhs.vector3d->x);
+            if (lhs.vector3d->y != rhs.vector3d->y) return (lhs.vector3d->y < rhs.vector3d->y);
+            return (lhs.vector3d->z < rhs.vector3d->z);
         }
 
         public static bool op_Equality(Vector3d lhs, Vector3d rhs)
         {
-            return (lhs.vector3d == rhs.vector3d);
+            return (lhs.vector3d->x == rhs.vector3d->x && lhs.vector3d->y == rhs.vector3d->y && lhs.vector3d->z == rhs.vector3d->z);
         }
 
 

@@ -72,6 +72,11 @@ public class Vector4d : IDisposable
 		this.FreeNative();
 	}
 
+	~Vector4d()
+	{
+		this.Dispose(false);
+	}
+
 	public unsafe void setZero()
 	{
 		Module1.aic(this.vector4d);

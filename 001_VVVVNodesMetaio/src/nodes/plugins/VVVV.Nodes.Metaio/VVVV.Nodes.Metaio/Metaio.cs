@@ -133,13 +133,16 @@ namespace VVVV.Nodes.Metaio
             {
                 if (FInInit[0])
                 {
-                    metaioSDK.initializeRenderer(Width, Height, ESCREEN_ROTATION.ESCREEN_ROTATION_0, (ERENDER_SYSTEM)3, this.Handle);
+                    if (!ready)
+                    {
+                        metaioSDK.initializeRenderer(Width, Height, ESCREEN_ROTATION.ESCREEN_ROTATION_0, (ERENDER_SYSTEM)3, this.Handle);
 
-                    metaioSDK.registerCallback(metaioCallback);
+                        metaioSDK.registerCallback(metaioCallback);
 
-                    metaioCallback.SDKReady +=new EventHandler(onSDKReady);
-                    metaioCallback.Error += new EventHandler<ErrorEventArgs>(onError);
-                    metaioCallback.Warning += new EventHandler<WarningEventArgs>(onWarning);
+                        metaioCallback.SDKReady +=new EventHandler(onSDKReady);
+                        metaioCallback.Error += new EventHandler<ErrorEventArgs>(onError);
+                        metaioCallback.Warning += new EventHandler<WarningEventArgs>(onWarning);
+                    }
 
                     List<Camera> cameras = metaioSDK.getCameraList();
                     if (cameras.Count > 0)
@@ -151,7 +154,7 @@ namespace VVVV.Nodes.Metaio
                     	FLogger.Log(LogType.Error, "Unable to find a camera attached to the system");
                     }
                     
-                    bool found = metaioSDK.setTrackingConfiguration("C:/develop/metaio/Metaio SDK 6.0.1/tutorialContent_crossplatform/TutorialHelloWorld/Assets/TrackingData_MarkerlessFast.xml", true);
+                    bool found = metaioSDK.setTrackingConfiguration(FInTrackingFile[0], true);
                     if (!found) FLogger.Log(LogType.Error, "Failed to load tracking configuration");
  
                     ready = true;

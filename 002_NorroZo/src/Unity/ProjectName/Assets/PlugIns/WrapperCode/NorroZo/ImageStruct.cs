@@ -122,7 +122,7 @@ namespace NorroZo
 			imageStruct = (global::metaio.ImageStruct*)Module1.@new(64U);
 			*imageStruct = *cameraFrame;
 			UInt32 size = Module1.aft(cameraFrame);
-			copiedBuffer = (Byte*)Module1.@new(size);
+			copiedBuffer = (Byte*)Module1.malloc(size);
 			if (cameraFrame->buffer != null)
 				Buffer.MemoryCopy(cameraFrame->buffer, copiedBuffer, size, size);
 			imageStruct->buffer = copiedBuffer;
@@ -177,7 +177,7 @@ namespace NorroZo
 		{
 			get
 			{
-                return copiedBuffer;
+                return imageStruct->buffer;
 			}
 			set
 			{}
