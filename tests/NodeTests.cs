@@ -22,9 +22,9 @@ public unsafe class NodeTests
 	readonly string trackingFile = SdkTests.TrackingFile(
 		"<COS><Name>A</Name><TranslationOffset><X>1</X><Y>2</Y><Z>3</Z></TranslationOffset></COS><COS><Name>B</Name></COS>");
 
-	static raltenix.Engine engineOf(object node)
+	static metaio.Engine engineOf(object node)
 	{
-		return ((IMetaioSDKWin32)node.GetType().GetField("metaioSDK", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(node)).m_pRaltenixSDK->engine;
+		return ((IMetaioSDKWin32)node.GetType().GetField("metaioSDK", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(node)).m_pMetaioSDK->engine;
 	}
 
 	/// <summary>What the nodes log while the action runs.</summary>
@@ -371,7 +371,7 @@ public unsafe class NodeTests
 			window.Controls.Add(gl);
 			host.Input<bool>(gl, "Init")[0] = true;
 			string init = log(host.Frame);
-			raltenix.Engine engine = engineOf(gl);
+			metaio.Engine engine = engineOf(gl);
 			Assert.True(engine.window == (HWND__*)gl.Handle);
 			Assert.Equal(new[] { 400, 300 }, new[] { engine.width, engine.height });
 			Assert.DoesNotContain("Failed to load tracking configuration", init);

@@ -8,17 +8,17 @@ using System.Xml.Linq;
 using metaio;
 using NorroZo;
 
-namespace raltenix
+namespace metaio
 {
 	/// <summary>The SDK object the wrapper points at: a handle to its engine.</summary>
-	public unsafe struct IRaltenixSDKWin32
+	public unsafe struct IMetaioSDKWin32
 	{
 		internal int handle;
 
 		internal Engine engine { get { return (Engine)Handles.Get(handle); } }
 
 		public void initializeRenderer(int width, int height, ESCREEN_ROTATION screenRotation, ERENDER_SYSTEM renderSystem, HWND__* windowHandle) { engine.initializeRenderer(width, height, screenRotation, renderSystem, windowHandle); }
-		public void registerCallback(IRaltenixSDKCallback callback) { engine.registerCallback(callback); }
+		public void registerCallback(IMetaioSDKCallback callback) { engine.registerCallback(callback); }
 		public string getVersion() { return "metaio SDK stand-in (no camera device, tracker or renderer)"; }
 		public Camera[] getCameraList() { return engine.cameras; }
 		public void startCamera(Camera* camera) { engine.startCamera(camera); }
@@ -54,7 +54,7 @@ namespace raltenix
 
 		readonly Stopwatch clock = Stopwatch.StartNew();
 		readonly Queue<Action> events = new Queue<Action>();
-		IRaltenixSDKCallback callback;
+		IMetaioSDKCallback callback;
 
 		internal readonly Camera[] cameras = new Camera[2];
 		Camera camera;
@@ -97,7 +97,7 @@ namespace raltenix
 			this.window = window;
 		}
 
-		internal void registerCallback(IRaltenixSDKCallback callback)
+		internal void registerCallback(IMetaioSDKCallback callback)
 		{
 			this.callback = callback;
 			events.Enqueue(() => this.callback.onSDKReady());

@@ -43,7 +43,7 @@ namespace NorroZo
 	public static unsafe class Module1
 	{
 		static readonly sbyte* empty = (sbyte*)@new(1);
-		internal static raltenix.ELOG_LEVEL logLevel;
+		internal static metaio.ELOG_LEVEL logLevel;
 
 		#region memory and strings
 
@@ -349,24 +349,24 @@ namespace NorroZo
 
 		#region SDK
 
-		public static raltenix.IRaltenixSDKWin32* createRaltenixSDKWin32(int width, int height, raltenix.ESCREEN_ROTATION screenRotation, raltenix.ERENDER_SYSTEM renderSystem, HWND__* windowHandle)
+		public static metaio.IMetaioSDKWin32* createMetaioSDKWin32(int width, int height, metaio.ESCREEN_ROTATION screenRotation, metaio.ERENDER_SYSTEM renderSystem, HWND__* windowHandle)
 		{
-			raltenix.IRaltenixSDKWin32* sdk = createRaltenixSDKWin32Headless();
+			metaio.IMetaioSDKWin32* sdk = createMetaioSDKWin32Headless();
 			sdk->initializeRenderer(width, height, screenRotation, renderSystem, windowHandle);
 			return sdk;
 		}
 
-		public static raltenix.IRaltenixSDKWin32* createRaltenixSDKWin32Headless()
+		public static metaio.IMetaioSDKWin32* createMetaioSDKWin32Headless()
 		{
-			raltenix.IRaltenixSDKWin32* sdk = (raltenix.IRaltenixSDKWin32*)@new(4);
-			sdk->handle = Handles.Add(new raltenix.Engine());
+			metaio.IMetaioSDKWin32* sdk = (metaio.IMetaioSDKWin32*)@new(4);
+			sdk->handle = Handles.Add(new metaio.Engine());
 			return sdk;
 		}
 
-		public static void setGlobalLogLevel(raltenix.ELOG_LEVEL level) { logLevel = level; }
+		public static void setGlobalLogLevel(metaio.ELOG_LEVEL level) { logLevel = level; }
 
 		/// <summary>Releases every SDK object still alive.</summary>
-		public static void shutdownLibrary() { Handles.RemoveAll(o => o is raltenix.Engine); }
+		public static void shutdownLibrary() { Handles.RemoveAll(o => o is metaio.Engine); }
 
 		#endregion
 	}

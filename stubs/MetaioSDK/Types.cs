@@ -112,7 +112,7 @@ namespace metaio.stlcompat
 	}
 }
 
-namespace raltenix
+namespace metaio
 {
 	public enum ERENDER_SYSTEM { ERENDER_SYSTEM_NULL, ERENDER_SYSTEM_OPENGL, ERENDER_SYSTEM_OPENGL_EXTERNAL, ERENDER_SYSTEM_OPENGL_ES_2_0 }
 
@@ -121,7 +121,7 @@ namespace raltenix
 	public enum ELOG_LEVEL { ELL_INFO, ELL_WARNING }
 
 	/// <summary>The SDK's callback: what the SDK hands its events to.</summary>
-	public unsafe interface IRaltenixSDKCallback
+	public unsafe interface IMetaioSDKCallback
 	{
 		void onSDKReady();
 		void onError(int errorCode, metaio.stlcompat.String* errorDescription);

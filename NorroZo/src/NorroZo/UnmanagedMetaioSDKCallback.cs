@@ -6,11 +6,11 @@ namespace NorroZo
     /// <summary>
     /// The SDK's callback on the native side: holds the managed IMetaioSDKCallback and hands it the SDK's events
     /// </summary>
-    internal unsafe struct UnmanagedRaltenixSDKCallback : raltenix.IRaltenixSDKCallback
+    internal unsafe struct UnmanagedMetaioSDKCallback : metaio.IMetaioSDKCallback
     {
         private IntPtr m_callback;
 
-        internal UnmanagedRaltenixSDKCallback(IMetaioSDKCallback callback)
+        internal UnmanagedMetaioSDKCallback(IMetaioSDKCallback callback)
         {
             m_callback = GCHandle.ToIntPtr(GCHandle.Alloc(callback));
         }
