@@ -235,7 +235,7 @@ public unsafe class WrapperTests
 	{
 		Assert.True(new Path().empty());
 		metaio.Path native;
-		Module1.agn(&native, "TrackingData.xml");
+		Module1.Path_ctor(&native, "TrackingData.xml");
 		Assert.False(new Path(&native).empty());
 
 		BoundingBox box = new BoundingBox();

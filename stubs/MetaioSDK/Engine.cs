@@ -144,7 +144,7 @@ namespace metaio
 			if (image == null) return;
 			frame = (ImageStruct*)Module1.@new(64);
 			*frame = *image;
-			uint size = Module1.aft(image);
+			uint size = Module1.ImageStruct_getBufferSize(image);
 			frame->buffer = (byte*)Module1.@new(size);
 			if (image->buffer != null) Buffer.MemoryCopy(image->buffer, frame->buffer, size, size);
 			lastFrameTime = now;
@@ -174,7 +174,7 @@ namespace metaio
 			if (cameraRunning)
 			{
 				ImageStruct blank;
-				setFrame(Module1.afs(&blank, null, cameraWidth / downsample, cameraHeight / downsample, metaio.common.ECOLOR_FORMAT.ECF_RGB8, true, now, 0, 0));
+				setFrame(Module1.ImageStruct_ctor(&blank, null, cameraWidth / downsample, cameraHeight / downsample, metaio.common.ECOLOR_FORMAT.ECF_RGB8, true, now, 0, 0));
 			}
 			if (frame == null) return;
 			if (frameRequested && callback != null)
@@ -205,7 +205,7 @@ namespace metaio
 			{
 				fixed (TrackingValues* t = &values[i])
 				{
-					Module1.afy(t);
+					Module1.TrackingValues_ctor(t);
 					t->state = ETRACKING_STATE.ETS_TRACKING;
 					t->translation = configuration[i].translation;
 					t->rotation = configuration[i].rotation;
@@ -238,7 +238,7 @@ namespace metaio
 					Vector3d translation = new Vector3d { x = value(t, "X", 0), y = value(t, "Y", 0), z = value(t, "Z", 0) };
 					Vector4d q = new Vector4d { x = value(r, "X", 0), y = value(r, "Y", 0), z = value(r, "Z", 0), w = value(r, "W", 1) };
 					Rotation rotation;
-					Module1.ahg(&rotation, &q);
+					Module1.Rotation_ctor(&rotation, &q);
 					cosList.Add(((string)cos.Element("Name") ?? "", translation, rotation));
 				}
 			}
@@ -257,20 +257,20 @@ namespace metaio
 			if (trackingType == "INSTANT_3D")
 			{
 				Rotation identity;
-				Module1.ags(&identity);
+				Module1.Rotation_setNoRotation(&identity);
 				configuration = new List<(string, Vector3d, Rotation)> { ("InstantTracking3D", default(Vector3d), identity) };
 				startTracking();
 			}
 			else if (trackingType == "INSTANT_2D" && !preview)
 			{
-				string file = Module1.agl(outFile) ? System.IO.Path.GetTempFileName() : Module1.text(outFile);
+				string file = Module1.Path_empty(outFile) ? System.IO.Path.GetTempFileName() : Module1.text(outFile);
 				new XDocument(new XElement("TrackingData", new XElement("COS", new XElement("Name", "InstantTracking2D")))).Save(file);
 				events.Enqueue(() =>
 				{
 					Path path;
-					Module1.agn(&path, file);
+					Module1.Path_ctor(&path, file);
 					callback.onInstantTrackingEvent(true, &path);
-					Module1.ago(&path);
+					Module1.Path_dtor(&path);
 				});
 			}
 		}
@@ -282,7 +282,7 @@ namespace metaio
 				if (tracked[i].coordinateSystemID != coordinateSystemID) continue;
 				fixed (TrackingValues* t = &tracked[i])
 				{
-					Module1.ahc(&t->rotation, matrix);
+					Module1.Rotation_getRotationMatrix4x4(&t->rotation, matrix);
 					matrix[12] = t->translation.x;
 					matrix[13] = t->translation.y;
 					matrix[14] = t->translation.z;

@@ -60,11 +60,11 @@ namespace NorroZo
 
 		public static void free(void* memory) { Marshal.FreeHGlobal((IntPtr)memory); }
 
-		public static sbyte* afa(String* s) { return s->str != null ? s->str : empty; }
+		public static sbyte* String_c_str(String* s) { return s->str != null ? s->str : empty; }
 
-		public static string zh(sbyte* s) { return Marshal.PtrToStringAnsi((IntPtr)s); }
+		public static string toManagedString(sbyte* s) { return Marshal.PtrToStringAnsi((IntPtr)s); }
 
-		static String copy(String s) { return String.From(zh(afa(&s))); }
+		static String copy(String s) { return String.From(toManagedString(String_c_str(&s))); }
 
 		#endregion
 
@@ -98,54 +98,54 @@ namespace NorroZo
 			if (norm > 0) Vector3d_ctor(v, v->x / norm, v->y / norm, v->z / norm);
 		}
 
-		public static Vector4d* aid(Vector4d* v, float x, float y, float z, float w) { v->x = x; v->y = y; v->z = z; v->w = w; return v; }
-		public static Vector4d* aid(Vector4d* v) { return aid(v, 0, 0, 0, 0); }
-		public static void aic(Vector4d* v) { aid(v); }
-		public static float aib(Vector4d* a, Vector4d* b) { return a->x * b->x + a->y * b->y + a->z * b->z + a->w * b->w; }
-		public static float aia(Vector4d* v) { return aib(v, v); }
-		public static float ahz(Vector4d* v) { return (float)Math.Sqrt(aia(v)); }
-		public static bool ahy(Vector4d* v) { return v->x == 0 && v->y == 0 && v->z == 0 && v->w == 0; }
+		public static Vector4d* Vector4d_ctor(Vector4d* v, float x, float y, float z, float w) { v->x = x; v->y = y; v->z = z; v->w = w; return v; }
+		public static Vector4d* Vector4d_ctor(Vector4d* v) { return Vector4d_ctor(v, 0, 0, 0, 0); }
+		public static void Vector4d_setZero(Vector4d* v) { Vector4d_ctor(v); }
+		public static float Vector4d_dot(Vector4d* a, Vector4d* b) { return a->x * b->x + a->y * b->y + a->z * b->z + a->w * b->w; }
+		public static float Vector4d_squaredNorm(Vector4d* v) { return Vector4d_dot(v, v); }
+		public static float Vector4d_norm(Vector4d* v) { return (float)Math.Sqrt(Vector4d_squaredNorm(v)); }
+		public static bool Vector4d_isNull(Vector4d* v) { return v->x == 0 && v->y == 0 && v->z == 0 && v->w == 0; }
 
 		#endregion
 
 		#region rotation
 
 		/// <summary>Rotation about x, then y, then z (radians).</summary>
-		public static Rotation* ahg(Rotation* r, float x, float y, float z)
+		public static Rotation* Rotation_ctor(Rotation* r, float x, float y, float z)
 		{
 			double cx = Math.Cos(x / 2), sx = Math.Sin(x / 2), cy = Math.Cos(y / 2), sy = Math.Sin(y / 2), cz = Math.Cos(z / 2), sz = Math.Sin(z / 2);
 			Vector4d q = new Vector4d { x = (float)(sx * cy * cz - cx * sy * sz), y = (float)(cx * sy * cz + sx * cy * sz), z = (float)(cx * cy * sz - sx * sy * cz), w = (float)(cx * cy * cz + sx * sy * sz) };
-			aha(r, &q);
+			Rotation_setFromQuaternion(r, &q);
 			return r;
 		}
 
-		public static Rotation* ahg(Rotation* r, Vector3d* eulerAngle) { return ahg(r, eulerAngle->x, eulerAngle->y, eulerAngle->z); }
-		public static Rotation* ahg(Rotation* r, Vector4d* quaternion) { aha(r, quaternion); return r; }
-		public static Rotation* ahg(Rotation* r, float* rotationMatrix) { ahe(r, rotationMatrix); return r; }
-		public static Rotation* ahg(Rotation* r) { ags(r); return r; }
-		public static Rotation* ahg(Rotation* r, Rotation* other) { *r = *other; return r; }
-		public static void ahh(Rotation* r, Rotation* other) { *r = *other; }
-		public static void ags(Rotation* r) { aid(&r->q, 0, 0, 0, 1); }
+		public static Rotation* Rotation_ctor(Rotation* r, Vector3d* eulerAngle) { return Rotation_ctor(r, eulerAngle->x, eulerAngle->y, eulerAngle->z); }
+		public static Rotation* Rotation_ctor(Rotation* r, Vector4d* quaternion) { Rotation_setFromQuaternion(r, quaternion); return r; }
+		public static Rotation* Rotation_ctor(Rotation* r, float* rotationMatrix) { Rotation_setFromRotationMatrix(r, rotationMatrix); return r; }
+		public static Rotation* Rotation_ctor(Rotation* r) { Rotation_setNoRotation(r); return r; }
+		public static Rotation* Rotation_ctor(Rotation* r, Rotation* other) { *r = *other; return r; }
+		public static void Rotation_assign(Rotation* r, Rotation* other) { *r = *other; }
+		public static void Rotation_setNoRotation(Rotation* r) { Vector4d_ctor(&r->q, 0, 0, 0, 1); }
 		public static Vector4d Rotation_getQuaternion(Rotation* r) { return r->q; }
 
-		public static void aha(Rotation* r, Vector4d* quaternion)
+		public static void Rotation_setFromQuaternion(Rotation* r, Vector4d* quaternion)
 		{
-			float norm = ahz(quaternion);
-			if (norm == 0) ags(r);
-			else aid(&r->q, quaternion->x / norm, quaternion->y / norm, quaternion->z / norm, quaternion->w / norm);
+			float norm = Vector4d_norm(quaternion);
+			if (norm == 0) Rotation_setNoRotation(r);
+			else Vector4d_ctor(&r->q, quaternion->x / norm, quaternion->y / norm, quaternion->z / norm, quaternion->w / norm);
 		}
 
-		public static bool ahf(Rotation* a, Rotation* b) { return Math.Abs(aib(&a->q, &b->q)) > 1 - 1e-5f; }
+		public static bool Rotation_isEqual(Rotation* a, Rotation* b) { return Math.Abs(Vector4d_dot(&a->q, &b->q)) > 1 - 1e-5f; }
 
 		/// <summary>Angle (radians) between two rotations.</summary>
-		public static float agq(Rotation* a, Rotation* b) { return (float)(2 * Math.Acos(Math.Min(1f, Math.Abs(aib(&a->q, &b->q))))); }
+		public static float Rotation_getAngleToRotation(Rotation* a, Rotation* b) { return (float)(2 * Math.Acos(Math.Min(1f, Math.Abs(Vector4d_dot(&a->q, &b->q))))); }
 
 		// Matrices are column-major: element (row, column) of an n×n matrix is m[column * n + row].
-		public static void ahe(Rotation* r, float* rotationMatrix) { setFromMatrix(r, rotationMatrix, 3); }
-		public static void ahb(Rotation* r, float* modelviewMatrix) { setFromMatrix(r, modelviewMatrix, 4); }
-		public static void ahd(Rotation* r, float* rotationMatrix) { getMatrix(r, rotationMatrix, 3); }
+		public static void Rotation_setFromRotationMatrix(Rotation* r, float* rotationMatrix) { setFromMatrix(r, rotationMatrix, 3); }
+		public static void Rotation_setFromModelviewMatrix(Rotation* r, float* modelviewMatrix) { setFromMatrix(r, modelviewMatrix, 4); }
+		public static void Rotation_getRotationMatrix(Rotation* r, float* rotationMatrix) { getMatrix(r, rotationMatrix, 3); }
 
-		public static void ahc(Rotation* r, float* rotationMatrix)
+		public static void Rotation_getRotationMatrix4x4(Rotation* r, float* rotationMatrix)
 		{
 			for (int i = 0; i < 16; i++) rotationMatrix[i] = i == 15 ? 1 : 0;
 			getMatrix(r, rotationMatrix, 4);
@@ -167,58 +167,58 @@ namespace NorroZo
 			if (trace > 0)
 			{
 				s = (float)Math.Sqrt(trace + 1) * 2;
-				aid(&q, (r21 - r12) / s, (r02 - r20) / s, (r10 - r01) / s, s / 4);
+				Vector4d_ctor(&q, (r21 - r12) / s, (r02 - r20) / s, (r10 - r01) / s, s / 4);
 			}
 			else if (r00 > r11 && r00 > r22)
 			{
 				s = (float)Math.Sqrt(1 + r00 - r11 - r22) * 2;
-				aid(&q, s / 4, (r01 + r10) / s, (r02 + r20) / s, (r21 - r12) / s);
+				Vector4d_ctor(&q, s / 4, (r01 + r10) / s, (r02 + r20) / s, (r21 - r12) / s);
 			}
 			else if (r11 > r22)
 			{
 				s = (float)Math.Sqrt(1 + r11 - r00 - r22) * 2;
-				aid(&q, (r01 + r10) / s, s / 4, (r12 + r21) / s, (r02 - r20) / s);
+				Vector4d_ctor(&q, (r01 + r10) / s, s / 4, (r12 + r21) / s, (r02 - r20) / s);
 			}
 			else
 			{
 				s = (float)Math.Sqrt(1 + r22 - r00 - r11) * 2;
-				aid(&q, (r02 + r20) / s, (r12 + r21) / s, s / 4, (r10 - r01) / s);
+				Vector4d_ctor(&q, (r02 + r20) / s, (r12 + r21) / s, s / 4, (r10 - r01) / s);
 			}
-			aha(r, &q);
+			Rotation_setFromQuaternion(r, &q);
 		}
 
 		#endregion
 
 		#region tracking values and path
 
-		public static TrackingValues* afy(TrackingValues* t)
+		public static TrackingValues* TrackingValues_ctor(TrackingValues* t)
 		{
 			t->state = ETRACKING_STATE.ETS_UNKNOWN;
 			Vector3d_ctor(&t->translation);
-			ags(&t->rotation);
+			Rotation_setNoRotation(&t->rotation);
 			return t;
 		}
 
-		public static TrackingValues* afy(TrackingValues* t, TrackingValues* other)
+		public static TrackingValues* TrackingValues_ctor(TrackingValues* t, TrackingValues* other)
 		{
 			*t = *other;
 			t->cosName = copy(other->cosName);
 			return t;
 		}
 
-		public static void afw(TrackingValues* t) { t->cosName.free(); }
+		public static void TrackingValues_dtor(TrackingValues* t) { t->cosName.free(); }
 
-		public static bool ahj(TrackingValues* t)
+		public static bool TrackingValues_isTrackingState(TrackingValues* t)
 		{
 			return t->state == ETRACKING_STATE.ETS_FOUND || t->state == ETRACKING_STATE.ETS_TRACKING || t->state == ETRACKING_STATE.ETS_EXTRAPOLATED;
 		}
 
-		public static metaio.Path* agn(metaio.Path* p) { p->handle = 0; return p; }
-		public static metaio.Path* agn(metaio.Path* p, metaio.Path* other) { return agn(p, text(other)); }
-		public static void ago(metaio.Path* p) { Handles.Remove(p->handle); }
-		public static bool agl(metaio.Path* p) { return string.IsNullOrEmpty(text(p)); }
+		public static metaio.Path* Path_ctor(metaio.Path* p) { p->handle = 0; return p; }
+		public static metaio.Path* Path_ctor(metaio.Path* p, metaio.Path* other) { return Path_ctor(p, text(other)); }
+		public static void Path_dtor(metaio.Path* p) { Handles.Remove(p->handle); }
+		public static bool Path_empty(metaio.Path* p) { return string.IsNullOrEmpty(text(p)); }
 
-		internal static metaio.Path* agn(metaio.Path* p, string text) { p->handle = Handles.Add(text); return p; }
+		internal static metaio.Path* Path_ctor(metaio.Path* p, string text) { p->handle = Handles.Add(text); return p; }
 		internal static string text(metaio.Path* p) { return (string)Handles.Get(p->handle); }
 
 		#endregion
@@ -247,11 +247,11 @@ namespace NorroZo
 				&& c->downsample >= 1 && c->facing >= 0 && c->facing <= 2 && c->flip >= 0 && c->flip <= 3;
 		}
 
-		public static bool Camera_Equals_CameraX(Camera* a, Camera* b)
+		public static bool Camera_op_Equality(Camera* a, Camera* b)
 		{
 			return a->index == b->index && a->resolution.x == b->resolution.x && a->resolution.y == b->resolution.y
 				&& a->fps.x == b->fps.x && a->fps.y == b->fps.y && a->downsample == b->downsample && a->yuvPipeline == b->yuvPipeline
-				&& a->facing == b->facing && a->flip == b->flip && zh(afa(&a->friendlyName)) == zh(afa(&b->friendlyName));
+				&& a->facing == b->facing && a->flip == b->flip && toManagedString(String_c_str(&a->friendlyName)) == toManagedString(String_c_str(&b->friendlyName));
 		}
 
 		/// <summary>OpenNI and Tango cameras (indices from their BASE_INDEX) give depth images.</summary>
@@ -263,15 +263,15 @@ namespace NorroZo
 
 		#region image and byte buffer
 
-		public static ImageStruct* afs(ImageStruct* image) { image->colorFormat = ECOLOR_FORMAT.ECF_UNKNOWN; return image; }
+		public static ImageStruct* ImageStruct_ctor(ImageStruct* image) { image->colorFormat = ECOLOR_FORMAT.ECF_UNKNOWN; return image; }
 
-		public static ImageStruct* afs(ImageStruct* image, byte* buffer, int width, int height, ECOLOR_FORMAT colorFormat, bool originIsUpperLeft, double timestamp, int capturingContext, int stride)
+		public static ImageStruct* ImageStruct_ctor(ImageStruct* image, byte* buffer, int width, int height, ECOLOR_FORMAT colorFormat, bool originIsUpperLeft, double timestamp, int capturingContext, int stride)
 		{
 			*image = new ImageStruct { buffer = buffer, width = width, height = height, colorFormat = colorFormat, originIsUpperLeft = originIsUpperLeft, timestamp = timestamp, capturingContext = capturingContext, stride = stride };
 			return image;
 		}
 
-		public static uint aft(ImageStruct* image)
+		public static uint ImageStruct_getBufferSize(ImageStruct* image)
 		{
 			if (image->stride > 0) return (uint)(image->stride * image->height);
 			int bits;
@@ -288,16 +288,16 @@ namespace NorroZo
 		}
 
 		/// <summary>Detaches the image from its pixels; whoever made the buffer frees it.</summary>
-		public static void afq(ImageStruct* image) { image->buffer = null; }
+		public static void ImageStruct_release(ImageStruct* image) { image->buffer = null; }
 
-		public static void afp(ImageStruct* image, int x1, int y1, int x2, int y2)
+		public static void ImageStruct_setRegionOfInterest(ImageStruct* image, int x1, int y1, int x2, int y2)
 		{
 			image->roiLeft = x1; image->roiUpper = y1; image->roiRight = x2; image->roiLower = y2;
 			image->hasRegionOfInterest = true;
 		}
 
 		/// <summary>JPEG of the given quality (0-100); empty for formats other than RGB, BGR (with alpha) and grey.</summary>
-		public static ByteBuffer* afr(ImageStruct* image, uint quality)
+		public static ByteBuffer* ImageStruct_compress(ImageStruct* image, uint quality)
 		{
 			ByteBuffer* result = ByteBuffer_ctor((ByteBuffer*)@new(8));
 			int bytes, red, blue;

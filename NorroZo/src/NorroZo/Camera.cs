@@ -91,7 +91,7 @@ namespace NorroZo
         /// <param name="other">Other Camera object</param>
         public bool op_Equality(Camera other)
         {
-            return NorroZo.Module1.Camera_Equals_CameraX(camera, other.camera);
+            return NorroZo.Module1.Camera_op_Equality(camera, other.camera);
         }
 
         /// <summary>
@@ -168,7 +168,7 @@ namespace NorroZo
 
         public string friendlyName
         {
-            get { return NorroZo.Module1.zh(NorroZo.Module1.afa(&camera->friendlyName)); }
+            get { return NorroZo.Module1.toManagedString(NorroZo.Module1.String_c_str(&camera->friendlyName)); }
         }
 
         public Vector2di resolution

@@ -29,10 +29,10 @@ public class IMetaioSDKCallback : IDisposable
 
 	internal unsafe void onError(int errorCode, metaio.stlcompat.String* errorDescription)
 	{
-		sbyte* str = Module1.afa(errorDescription);
+		sbyte* str = Module1.String_c_str(errorDescription);
 		ErrorEventArgs errorEventArgs = new ErrorEventArgs();
 		errorEventArgs.errorCode = errorCode;
-		errorEventArgs.errorDescription = Module1.zh(str);
+		errorEventArgs.errorDescription = Module1.toManagedString(str);
 		EventHandler<ErrorEventArgs> error = this.Error;
 		if (error != null)
 		{
@@ -42,10 +42,10 @@ public class IMetaioSDKCallback : IDisposable
 
 	internal unsafe void onWarning(int warningCode, metaio.stlcompat.String* warningDescription)
 	{
-		sbyte* str = Module1.afa(warningDescription);
+		sbyte* str = Module1.String_c_str(warningDescription);
 		WarningEventArgs warningEventArgs = new WarningEventArgs();
 		warningEventArgs.warningCode = warningCode;
-		warningEventArgs.warningDescription = Module1.zh(str);
+		warningEventArgs.warningDescription = Module1.toManagedString(str);
 		EventHandler<WarningEventArgs> warning = this.Warning;
 		if (warning != null)
 		{

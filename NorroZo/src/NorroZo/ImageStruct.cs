@@ -86,7 +86,7 @@ namespace NorroZo
 				tempimageStruct = (global::metaio.ImageStruct*)Module1.@new(64U);
 				try {
 				if (tempimageStruct != null)
-					imageStruct = Module1.afs(tempimageStruct, _buffer, _width, _height, tempcolorFormat, _originIsUpperLeft, _timestamp, 0, (int)_stride);
+					imageStruct = Module1.ImageStruct_ctor(tempimageStruct, _buffer, _width, _height, tempcolorFormat, _originIsUpperLeft, _timestamp, 0, (int)_stride);
 				else
 					imageStruct = null;
 				}
@@ -105,7 +105,7 @@ namespace NorroZo
             tempimageStruct = (global::metaio.ImageStruct*)Module1.@new(64U);
 			try {
 			if (tempimageStruct != null)
-				imageStruct = Module1.afs(tempimageStruct);
+				imageStruct = Module1.ImageStruct_ctor(tempimageStruct);
 			else
 				imageStruct = null;
 			}
@@ -121,7 +121,7 @@ namespace NorroZo
 			isPointer = false;
 			imageStruct = (global::metaio.ImageStruct*)Module1.@new(64U);
 			*imageStruct = *cameraFrame;
-			UInt32 size = Module1.aft(cameraFrame);
+			UInt32 size = Module1.ImageStruct_getBufferSize(cameraFrame);
 			copiedBuffer = (Byte*)Module1.malloc(size);
 			if (cameraFrame->buffer != null)
 				Buffer.MemoryCopy(cameraFrame->buffer, copiedBuffer, size, size);
@@ -153,17 +153,17 @@ namespace NorroZo
 
 		public unsafe UInt32 getBufferSize()
 		{			
-            return Module1.aft(imageStruct);			
+            return Module1.ImageStruct_getBufferSize(imageStruct);			
 		}
 
 		public unsafe ByteBuffer compress(UInt32 quality)
 		{			
-            return new ByteBuffer(Module1.afr(imageStruct, quality));			
+            return new ByteBuffer(Module1.ImageStruct_compress(imageStruct, quality));			
 		}
 
         public unsafe void release()
         {
-            Module1.afq(imageStruct);
+            Module1.ImageStruct_release(imageStruct);
         }
 
         public unsafe void setRegionOfInterest(Int32 x1,
@@ -171,7 +171,7 @@ namespace NorroZo
                                                Int32 x2,
                                                Int32 y2)
         {
-            Module1.afp(imageStruct, x1, y1, x2, y2);
+            Module1.ImageStruct_setRegionOfInterest(imageStruct, x1, y1, x2, y2);
         }
 		public unsafe Byte* buffer
 		{

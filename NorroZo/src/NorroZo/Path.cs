@@ -17,7 +17,7 @@ public class Path : IDisposable
 		{
 			try
 			{
-				native = Module1.agn(native);
+				native = Module1.Path_ctor(native);
 			}
 			catch
 			{
@@ -36,7 +36,7 @@ public class Path : IDisposable
 		{
 			try
 			{
-				native = Module1.agn(native, other);
+				native = Module1.Path_ctor(native, other);
 			}
 			catch
 			{
@@ -59,7 +59,7 @@ public class Path : IDisposable
 			metaio.Path* native = this.path;
 			if (native != null)
 			{
-				Module1.ago(native);
+				Module1.Path_dtor(native);
 				Module1.delete((void*)native);
 			}
 			this.path = null;
@@ -68,7 +68,7 @@ public class Path : IDisposable
 
 	public unsafe bool empty()
 	{
-		return Module1.agl(this.path);
+		return Module1.Path_empty(this.path);
 	}
 
 	[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]

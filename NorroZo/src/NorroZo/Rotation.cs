@@ -19,7 +19,7 @@ public class Rotation : IDisposable
 		{
 			try
 			{
-				native = Module1.ahg(native, x, y, z);
+				native = Module1.Rotation_ctor(native, x, y, z);
 			}
 			catch
 			{
@@ -38,7 +38,7 @@ public class Rotation : IDisposable
 		{
 			try
 			{
-				native = Module1.ahg(native, eulerAngle.vector3d);
+				native = Module1.Rotation_ctor(native, eulerAngle.vector3d);
 			}
 			catch
 			{
@@ -57,7 +57,7 @@ public class Rotation : IDisposable
 		{
 			try
 			{
-				native = Module1.ahg(native, quaternion.vector4d);
+				native = Module1.Rotation_ctor(native, quaternion.vector4d);
 			}
 			catch
 			{
@@ -76,7 +76,7 @@ public class Rotation : IDisposable
 		{
 			try
 			{
-				native = Module1.ahg(native, rotationMatrix);
+				native = Module1.Rotation_ctor(native, rotationMatrix);
 			}
 			catch
 			{
@@ -95,7 +95,7 @@ public class Rotation : IDisposable
 		{
 			try
 			{
-				native = Module1.ahg(native);
+				native = Module1.Rotation_ctor(native);
 			}
 			catch
 			{
@@ -114,7 +114,7 @@ public class Rotation : IDisposable
 		{
 			try
 			{
-				Module1.ahg(native, rotation);
+				Module1.Rotation_ctor(native, rotation);
 			}
 			catch
 			{
@@ -141,32 +141,32 @@ public class Rotation : IDisposable
 
 	public unsafe bool isEqual(ref Rotation rotation)
 	{
-		return Module1.ahf(this.rotation, rotation.rotation);
+		return Module1.Rotation_isEqual(this.rotation, rotation.rotation);
 	}
 
 	public unsafe void setFromRotationMatrix(float* rotationMatrix)
 	{
-		Module1.ahe(this.rotation, rotationMatrix);
+		Module1.Rotation_setFromRotationMatrix(this.rotation, rotationMatrix);
 	}
 
 	public unsafe void getRotationMatrix(float* rotationMatrix)
 	{
-		Module1.ahd(this.rotation, rotationMatrix);
+		Module1.Rotation_getRotationMatrix(this.rotation, rotationMatrix);
 	}
 
 	public unsafe void getRotationMatrix4x4(float* rotationMatrix)
 	{
-		Module1.ahc(this.rotation, rotationMatrix);
+		Module1.Rotation_getRotationMatrix4x4(this.rotation, rotationMatrix);
 	}
 
 	public unsafe void setFromModelviewMatrix(float* modelviewMatrix)
 	{
-		Module1.ahb(this.rotation, modelviewMatrix);
+		Module1.Rotation_setFromModelviewMatrix(this.rotation, modelviewMatrix);
 	}
 
 	public unsafe void setFromQuaternion(ref Vector4d quaternion)
 	{
-		Module1.aha(this.rotation, quaternion.vector4d);
+		Module1.Rotation_setFromQuaternion(this.rotation, quaternion.vector4d);
 	}
 
 	public unsafe Vector4d getQuaternion()
@@ -177,12 +177,12 @@ public class Rotation : IDisposable
 
 	public unsafe void setNoRotation()
 	{
-		Module1.ags(this.rotation);
+		Module1.Rotation_setNoRotation(this.rotation);
 	}
 
 	public unsafe float getAngleToRotation(ref Rotation rotation)
 	{
-		return Module1.agq(this.rotation, rotation.rotation);
+		return Module1.Rotation_getAngleToRotation(this.rotation, rotation.rotation);
 	}
 
 	[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]

@@ -17,7 +17,7 @@ public class TrackingValues : IDisposable
 		{
 			try
 			{
-				native = Module1.afy(native);
+				native = Module1.TrackingValues_ctor(native);
 			}
 			catch
 			{
@@ -36,7 +36,7 @@ public class TrackingValues : IDisposable
 		{
 			try
 			{
-				native = Module1.afy(native, trackingValues);
+				native = Module1.TrackingValues_ctor(native, trackingValues);
 			}
 			catch
 			{
@@ -59,7 +59,7 @@ public class TrackingValues : IDisposable
 			metaio.TrackingValues* native = this.trackingValues;
 			if (native != null)
 			{
-				Module1.afw(native);
+				Module1.TrackingValues_dtor(native);
 				Module1.delete((void*)native);
 			}
 			this.trackingValues = null;
@@ -83,7 +83,7 @@ public class TrackingValues : IDisposable
 
 	public unsafe bool isTrackingState()
 	{
-		return Module1.ahj(this.trackingValues);
+		return Module1.TrackingValues_isTrackingState(this.trackingValues);
 	}
 
 	public unsafe ETRACKING_STATE state
@@ -170,7 +170,7 @@ public class TrackingValues : IDisposable
 		}
 		set
 		{
-			Module1.ahh((metaio.Rotation*)((byte*)this.trackingValues + 16), value.rotation);
+			Module1.Rotation_assign((metaio.Rotation*)((byte*)this.trackingValues + 16), value.rotation);
 		}
 	}
 
@@ -238,7 +238,7 @@ public class TrackingValues : IDisposable
 	{
 		get
 		{
-			return Module1.zh(Module1.afa(&this.trackingValues->cosName));
+			return Module1.toManagedString(Module1.String_c_str(&this.trackingValues->cosName));
 		}
 	}
 

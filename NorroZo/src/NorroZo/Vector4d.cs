@@ -14,7 +14,7 @@ public class Vector4d : IDisposable
 		{
 			try
 			{
-				native = Module1.aid(native, x, y, z, w);
+				native = Module1.Vector4d_ctor(native, x, y, z, w);
 			}
 			catch
 			{
@@ -32,7 +32,7 @@ public class Vector4d : IDisposable
 		{
 			try
 			{
-				native = Module1.aid(native, n, n, n, n);
+				native = Module1.Vector4d_ctor(native, n, n, n, n);
 			}
 			catch
 			{
@@ -50,7 +50,7 @@ public class Vector4d : IDisposable
 		{
 			try
 			{
-				native = Module1.aid(native);
+				native = Module1.Vector4d_ctor(native);
 			}
 			catch
 			{
@@ -79,7 +79,7 @@ public class Vector4d : IDisposable
 
 	public unsafe void setZero()
 	{
-		Module1.aic(this.vector4d);
+		Module1.Vector4d_setZero(this.vector4d);
 	}
 
 	public static unsafe Vector4d operator +(Vector4d lhs, Vector4d rhs)
@@ -116,22 +116,22 @@ public class Vector4d : IDisposable
 
 	public unsafe float dot(ref Vector4d rhs)
 	{
-		return Module1.aib(this.vector4d, rhs.vector4d);
+		return Module1.Vector4d_dot(this.vector4d, rhs.vector4d);
 	}
 
 	public unsafe float squaredNorm()
 	{
-		return Module1.aia(this.vector4d);
+		return Module1.Vector4d_squaredNorm(this.vector4d);
 	}
 
 	public unsafe float norm()
 	{
-		return Module1.ahz(this.vector4d);
+		return Module1.Vector4d_norm(this.vector4d);
 	}
 
 	public unsafe bool isNull()
 	{
-		return Module1.ahy(this.vector4d);
+		return Module1.Vector4d_isNull(this.vector4d);
 	}
 
 	public unsafe float x
