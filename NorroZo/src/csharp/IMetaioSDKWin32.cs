@@ -19,53 +19,53 @@ public partial class IMetaioSDKWin32 : IDisposable
 	public unsafe IMetaioSDKWin32(int width,int height,ESCREEN_ROTATION screenRotation,ERENDER_SYSTEM renderSystem,IntPtr windowHandle)
 	{
 		
-metaio.ERENDER_SYSTEM param3;
-metaio.ESCREEN_ROTATION param2;
-HWND__ *param4 = (HWND__*)windowHandle.ToPointer();
+metaio.ERENDER_SYSTEM nativeRenderSystem;
+metaio.ESCREEN_ROTATION nativeScreenRotation;
+HWND__ *nativeWindow = (HWND__*)windowHandle.ToPointer();
 switch (screenRotation) {
 case ESCREEN_ROTATION.ESCREEN_ROTATION_0 : {
-param2 = metaio.ESCREEN_ROTATION.ESCREEN_ROTATION_0;
+nativeScreenRotation = metaio.ESCREEN_ROTATION.ESCREEN_ROTATION_0;
 break;
 }
 case ESCREEN_ROTATION.ESCREEN_ROTATION_90 : {
-param2 = metaio.ESCREEN_ROTATION.ESCREEN_ROTATION_90;
+nativeScreenRotation = metaio.ESCREEN_ROTATION.ESCREEN_ROTATION_90;
 break;
 }
 case ESCREEN_ROTATION.ESCREEN_ROTATION_180 : {
-param2 = metaio.ESCREEN_ROTATION.ESCREEN_ROTATION_180;
+nativeScreenRotation = metaio.ESCREEN_ROTATION.ESCREEN_ROTATION_180;
 break;
 }
 case ESCREEN_ROTATION.ESCREEN_ROTATION_270 : {
-param2 = metaio.ESCREEN_ROTATION.ESCREEN_ROTATION_270;
+nativeScreenRotation = metaio.ESCREEN_ROTATION.ESCREEN_ROTATION_270;
 break;
 }
 default : {
-param2 = metaio.ESCREEN_ROTATION.ESCREEN_ROTATION_0;
+nativeScreenRotation = metaio.ESCREEN_ROTATION.ESCREEN_ROTATION_0;
 break;
 }
 }
 switch (renderSystem) {
 case ERENDER_SYSTEM.ERENDER_SYSTEM_NULL : {
-param3 = metaio.ERENDER_SYSTEM.ERENDER_SYSTEM_NULL;
+nativeRenderSystem = metaio.ERENDER_SYSTEM.ERENDER_SYSTEM_NULL;
 break;
 }
 case ERENDER_SYSTEM.ERENDER_SYSTEM_OPENGL : {
-param3 = metaio.ERENDER_SYSTEM.ERENDER_SYSTEM_OPENGL;
+nativeRenderSystem = metaio.ERENDER_SYSTEM.ERENDER_SYSTEM_OPENGL;
 break;
 }
 case ERENDER_SYSTEM.ERENDER_SYSTEM_OPENGL_EXTERNAL : {
-param3 = metaio.ERENDER_SYSTEM.ERENDER_SYSTEM_OPENGL_EXTERNAL;
+nativeRenderSystem = metaio.ERENDER_SYSTEM.ERENDER_SYSTEM_OPENGL_EXTERNAL;
 break;
 }
 case ERENDER_SYSTEM.ERENDER_SYSTEM_OPENGL_ES_2_0 : {
-param3 = metaio.ERENDER_SYSTEM.ERENDER_SYSTEM_OPENGL_ES_2_0;
+nativeRenderSystem = metaio.ERENDER_SYSTEM.ERENDER_SYSTEM_OPENGL_ES_2_0;
 break;
 }
 default : {
-param3 = metaio.ERENDER_SYSTEM.ERENDER_SYSTEM_OPENGL_ES_2_0;
+nativeRenderSystem = metaio.ERENDER_SYSTEM.ERENDER_SYSTEM_OPENGL_ES_2_0;
 break;
 }
-}m_pMetaioSDK = Module1.createMetaioSDKWin32(width, height, param2, param3, param4); 
+}m_pMetaioSDK = Module1.createMetaioSDKWin32(width, height, nativeScreenRotation, nativeRenderSystem, nativeWindow); 
 		
 	}
 
@@ -104,9 +104,9 @@ m_pMetaioSDK = Module1.createMetaioSDKWin32Headless();
 
 	public unsafe void initializeRenderer(int width, int height, ESCREEN_ROTATION screenRotation, ERENDER_SYSTEM renderSystem, IntPtr windowHandle)
 	{
-		metaio.ESCREEN_ROTATION param2 = Enum.IsDefined(typeof(ESCREEN_ROTATION), screenRotation) ? (metaio.ESCREEN_ROTATION)screenRotation : metaio.ESCREEN_ROTATION.ESCREEN_ROTATION_0;
-		metaio.ERENDER_SYSTEM param3 = Enum.IsDefined(typeof(ERENDER_SYSTEM), renderSystem) ? (metaio.ERENDER_SYSTEM)renderSystem : metaio.ERENDER_SYSTEM.ERENDER_SYSTEM_OPENGL_ES_2_0;
-		m_pMetaioSDK->initializeRenderer(width, height, param2, param3, (HWND__*)windowHandle.ToPointer());
+		metaio.ESCREEN_ROTATION nativeScreenRotation = Enum.IsDefined(typeof(ESCREEN_ROTATION), screenRotation) ? (metaio.ESCREEN_ROTATION)screenRotation : metaio.ESCREEN_ROTATION.ESCREEN_ROTATION_0;
+		metaio.ERENDER_SYSTEM nativeRenderSystem = Enum.IsDefined(typeof(ERENDER_SYSTEM), renderSystem) ? (metaio.ERENDER_SYSTEM)renderSystem : metaio.ERENDER_SYSTEM.ERENDER_SYSTEM_OPENGL_ES_2_0;
+		m_pMetaioSDK->initializeRenderer(width, height, nativeScreenRotation, nativeRenderSystem, (HWND__*)windowHandle.ToPointer());
 	}
 
 	/**Hands the SDK's events to the callback*/public unsafe void registerCallback(IMetaioSDKCallback callback)
@@ -126,8 +126,8 @@ m_pMetaioSDK = Module1.createMetaioSDKWin32Headless();
 	{
 		List<Camera> cameras = new List<Camera>();
 		metaio.Camera[] list = m_pMetaioSDK->getCameraList();
-		fixed (metaio.Camera* param0 = list)
-			for (int i = 0; i < list.Length; i++) cameras.Add(new Camera(param0 + i));
+		fixed (metaio.Camera* native = list)
+			for (int i = 0; i < list.Length; i++) cameras.Add(new Camera(native + i));
 		return cameras;
 	}
 
@@ -170,8 +170,8 @@ m_pMetaioSDK = Module1.createMetaioSDKWin32Headless();
 	{
 		List<TrackingValues> values = new List<TrackingValues>();
 		metaio.TrackingValues[] list = m_pMetaioSDK->getTrackingValues(rotate);
-		fixed (metaio.TrackingValues* param0 = list)
-			for (int i = 0; i < list.Length; i++) values.Add(new TrackingValues(param0 + i));
+		fixed (metaio.TrackingValues* native = list)
+			for (int i = 0; i < list.Length; i++) values.Add(new TrackingValues(native + i));
 		return values;
 	}
 
@@ -233,22 +233,22 @@ m_pMetaioSDK = Module1.createMetaioSDKWin32Headless();
 	/**Sets the current log level*/public static void setLogLevel(ELOG_LEVEL level)
 	{
 		
-metaio.ELOG_LEVEL param0;
+metaio.ELOG_LEVEL nativeLevel;
 switch (level) {
 case ELOG_LEVEL.ELL_INFO : {
-param0 = metaio.ELOG_LEVEL.ELL_INFO;
+nativeLevel = metaio.ELOG_LEVEL.ELL_INFO;
 break;
 }
 case ELOG_LEVEL.ELL_WARNING : {
-param0 = metaio.ELOG_LEVEL.ELL_WARNING;
+nativeLevel = metaio.ELOG_LEVEL.ELL_WARNING;
 break;
 }
 default : {
-param0 = metaio.ELOG_LEVEL.ELL_INFO;
+nativeLevel = metaio.ELOG_LEVEL.ELL_INFO;
 break;
 }
 }
-Module1.setGlobalLogLevel(param0); 
+Module1.setGlobalLogLevel(nativeLevel); 
 		
 	}
 
