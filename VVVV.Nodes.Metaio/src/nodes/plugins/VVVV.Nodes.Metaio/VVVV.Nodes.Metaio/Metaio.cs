@@ -135,7 +135,7 @@ namespace VVVV.Nodes.Metaio
                 {
                     if (!ready)
                     {
-                        metaioSDK.initializeRenderer(Width, Height, ESCREEN_ROTATION.ESCREEN_ROTATION_0, (ERENDER_SYSTEM)3, this.Handle);
+                        metaioSDK.initializeRenderer(Width, Height, ESCREEN_ROTATION.ESCREEN_ROTATION_0, ERENDER_SYSTEM.ERENDER_SYSTEM_OPENGL_ES_2_0, this.Handle);
 
                         metaioSDK.registerCallback(metaioCallback);
 
