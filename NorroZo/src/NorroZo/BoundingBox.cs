@@ -22,11 +22,11 @@ namespace NorroZo
             metaio.BoundingBox* memory = (metaio.BoundingBox*)NorroZo.Module1.@new(24u);
             try
             {
-                this.boundingBox = (memory != null) ? NorroZo.Module1.BoundingBox_ctor(memory) : (metaio.BoundingBox*)0;
+                this.boundingBox = (memory != null) ? NorroZo.Module1.BoundingBox_ctor(memory) : null;
             }
             catch
             {
-                NorroZo.Module1.delete((void*)memory);
+                NorroZo.Module1.delete(memory);
                 throw;
             }
         }
@@ -42,8 +42,8 @@ namespace NorroZo
         {
             if (!isPointer)
             {
-                NorroZo.Module1.delete((void*)boundingBox);
-                boundingBox = (metaio.BoundingBox*)0;
+                NorroZo.Module1.delete(boundingBox);
+                boundingBox = null;
             }
         }
 

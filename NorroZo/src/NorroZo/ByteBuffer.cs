@@ -23,11 +23,11 @@ namespace NorroZo
             metaio.ByteBuffer* memory = (metaio.ByteBuffer*)NorroZo.Module1.@new(8u);
             try
             {
-                this.byteBuffer = (memory != null) ? NorroZo.Module1.ByteBuffer_ctor(memory) : (metaio.ByteBuffer*)0;
+                this.byteBuffer = (memory != null) ? NorroZo.Module1.ByteBuffer_ctor(memory) : null;
             }
             catch
             {
-                NorroZo.Module1.delete((void*)memory);
+                NorroZo.Module1.delete(memory);
                 throw;
             }
         }
@@ -44,8 +44,8 @@ namespace NorroZo
             if (!isPointer)
             {
                 release();
-                NorroZo.Module1.delete((void*)byteBuffer);
-                byteBuffer = (metaio.ByteBuffer*)0;
+                NorroZo.Module1.delete(byteBuffer);
+                byteBuffer = null;
             }
         }
 

@@ -25,11 +25,11 @@ namespace NorroZo
             metaio.Camera* memory = (metaio.Camera*)NorroZo.Module1.@new(44u);
             try
             {
-                camera = (memory != null) ? NorroZo.Module1.Camera_ctor(memory) : (metaio.Camera*)0;
+                camera = (memory != null) ? NorroZo.Module1.Camera_ctor(memory) : null;
             }
             catch
             {
-                NorroZo.Module1.delete((void*)memory);
+                NorroZo.Module1.delete(memory);
                 throw;
             }
         }
@@ -43,11 +43,11 @@ namespace NorroZo
             metaio.Camera* memory = (metaio.Camera*)NorroZo.Module1.@new(44u);
             try
             {
-                this.camera = (memory != null) ? NorroZo.Module1.Camera_ctor(memory, camera) : (metaio.Camera*)0;
+                this.camera = (memory != null) ? NorroZo.Module1.Camera_ctor(memory, camera) : null;
             }
             catch
             {
-                NorroZo.Module1.delete((void*)memory);
+                NorroZo.Module1.delete(memory);
                 throw;
             }
         }
@@ -56,13 +56,12 @@ namespace NorroZo
         {
             if (isPointer == false)
             {
-                metaio.Camera* _camera = (metaio.Camera*)camera;
-                if (_camera != (metaio.Camera*)0)
+                if (camera != null)
                 {
-                    NorroZo.Module1.Camera_dtor(_camera);
-                    NorroZo.Module1.delete((void*)_camera);
+                    NorroZo.Module1.Camera_dtor(camera);
+                    NorroZo.Module1.delete(camera);
                 }
-                camera = (metaio.Camera*)0;
+                camera = null;
             }
         }
 

@@ -162,9 +162,9 @@ namespace NorroZo
         {
             if (!isPointer)
             {
-                NorroZo.Module1.delete((void*)m_geometry);
+                NorroZo.Module1.delete(m_geometry);
             }
-            m_geometry = (metaio.IGeometry*)0;
+            m_geometry = null;
         }
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]

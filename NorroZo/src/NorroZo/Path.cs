@@ -21,7 +21,7 @@ public class Path : IDisposable
 			}
 			catch
 			{
-				Module1.delete((void*)native);
+				Module1.delete(native);
 				throw;
 			}
 		}
@@ -40,7 +40,7 @@ public class Path : IDisposable
 			}
 			catch
 			{
-				Module1.delete((void*)native);
+				Module1.delete(native);
 				throw;
 			}
 		}
@@ -56,11 +56,10 @@ public class Path : IDisposable
 	{
 		if (!this.isPointer)
 		{
-			metaio.Path* native = this.path;
-			if (native != null)
+			if (this.path != null)
 			{
-				Module1.Path_dtor(native);
-				Module1.delete((void*)native);
+				Module1.Path_dtor(this.path);
+				Module1.delete(this.path);
 			}
 			this.path = null;
 		}

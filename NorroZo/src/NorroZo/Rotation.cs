@@ -23,7 +23,7 @@ public class Rotation : IDisposable
 			}
 			catch
 			{
-				Module1.delete((void*)native);
+				Module1.delete(native);
 				throw;
 			}
 		}
@@ -42,7 +42,7 @@ public class Rotation : IDisposable
 			}
 			catch
 			{
-				Module1.delete((void*)native);
+				Module1.delete(native);
 				throw;
 			}
 		}
@@ -61,7 +61,7 @@ public class Rotation : IDisposable
 			}
 			catch
 			{
-				Module1.delete((void*)native);
+				Module1.delete(native);
 				throw;
 			}
 		}
@@ -80,7 +80,7 @@ public class Rotation : IDisposable
 			}
 			catch
 			{
-				Module1.delete((void*)native);
+				Module1.delete(native);
 				throw;
 			}
 		}
@@ -99,7 +99,7 @@ public class Rotation : IDisposable
 			}
 			catch
 			{
-				Module1.delete((void*)native);
+				Module1.delete(native);
 				throw;
 			}
 		}
@@ -118,7 +118,7 @@ public class Rotation : IDisposable
 			}
 			catch
 			{
-				Module1.delete((void*)native);
+				Module1.delete(native);
 				throw;
 			}
 		}
@@ -134,7 +134,7 @@ public class Rotation : IDisposable
 	{
 		if (!this.isPointer)
 		{
-			Module1.delete((void*)this.rotation);
+			Module1.delete(this.rotation);
 			this.rotation = null;
 		}
 	}

@@ -41,7 +41,7 @@ public class TrackingState : IDisposable
 
 	public static string trackingStateToString(ETRACKING_STATE state)
 	{
-		return ((Enum)state).ToString();
+		return state.ToString();
 	}
 
 	[System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]

@@ -21,7 +21,7 @@ public class TrackingValues : IDisposable
 			}
 			catch
 			{
-				Module1.delete((void*)native);
+				Module1.delete(native);
 				throw;
 			}
 		}
@@ -40,7 +40,7 @@ public class TrackingValues : IDisposable
 			}
 			catch
 			{
-				Module1.delete((void*)native);
+				Module1.delete(native);
 				throw;
 			}
 		}
@@ -56,11 +56,10 @@ public class TrackingValues : IDisposable
 	{
 		if (!this.isPointer)
 		{
-			metaio.TrackingValues* native = this.trackingValues;
-			if (native != null)
+			if (this.trackingValues != null)
 			{
-				Module1.TrackingValues_dtor(native);
-				Module1.delete((void*)native);
+				Module1.TrackingValues_dtor(this.trackingValues);
+				Module1.delete(this.trackingValues);
 			}
 			this.trackingValues = null;
 		}
@@ -68,17 +67,14 @@ public class TrackingValues : IDisposable
 
 	public static bool isTrackingState(ETRACKING_STATE state)
 	{
-		bool result;
 		switch (state)
 		{
 		case ETRACKING_STATE.ETS_FOUND:
 		case ETRACKING_STATE.ETS_TRACKING:
 		case ETRACKING_STATE.ETS_EXTRAPOLATED:
-			result = true;
-			return result;
+			return true;
 		}
-		result = false;
-		return result;
+		return false;
 	}
 
 	public unsafe bool isTrackingState()
@@ -90,25 +86,25 @@ public class TrackingValues : IDisposable
 	{
 		get
 		{
-			switch (*(int*)this.trackingValues)
+			switch (this.trackingValues->state)
 			{
-			case 0:
+			case metaio.ETRACKING_STATE.ETS_UNKNOWN:
 				return ETRACKING_STATE.ETS_UNKNOWN;
-			case 1:
+			case metaio.ETRACKING_STATE.ETS_NOT_TRACKING:
 				return ETRACKING_STATE.ETS_NOT_TRACKING;
-			case 2:
+			case metaio.ETRACKING_STATE.ETS_TRACKING:
 				return ETRACKING_STATE.ETS_TRACKING;
-			case 3:
+			case metaio.ETRACKING_STATE.ETS_LOST:
 				return ETRACKING_STATE.ETS_LOST;
-			case 4:
+			case metaio.ETRACKING_STATE.ETS_FOUND:
 				return ETRACKING_STATE.ETS_FOUND;
-			case 5:
+			case metaio.ETRACKING_STATE.ETS_EXTRAPOLATED:
 				return ETRACKING_STATE.ETS_EXTRAPOLATED;
-			case 6:
+			case metaio.ETRACKING_STATE.ETS_INITIALIZED:
 				return ETRACKING_STATE.ETS_INITIALIZED;
-			case 7:
+			case metaio.ETRACKING_STATE.ETS_REGISTERED:
 				return ETRACKING_STATE.ETS_REGISTERED;
-			case 8:
+			case metaio.ETRACKING_STATE.ETS_INITIALIZATION_FAILED:
 				return ETRACKING_STATE.ETS_INITIALIZATION_FAILED;
 			default:
 				return ETRACKING_STATE.ETS_UNKNOWN;
@@ -150,7 +146,7 @@ public class TrackingValues : IDisposable
 				nativeState = metaio.ETRACKING_STATE.ETS_UNKNOWN;
 				break;
 			}
-			*(int*)this.trackingValues = (int)nativeState;
+			this.trackingValues->state = nativeState;
 		}
 	}
 
@@ -170,7 +166,7 @@ public class TrackingValues : IDisposable
 		}
 		set
 		{
-			Module1.Rotation_assign((metaio.Rotation*)((byte*)this.trackingValues + 16), value.rotation);
+			Module1.Rotation_assign(&this.trackingValues->rotation, value.rotation);
 		}
 	}
 
@@ -178,11 +174,11 @@ public class TrackingValues : IDisposable
 	{
 		get
 		{
-			return *(float*)((byte*)this.trackingValues + 96);
+			return this.trackingValues->quality;
 		}
 		set
 		{
-			*(float*)((byte*)this.trackingValues + 96) = value;
+			this.trackingValues->quality = value;
 		}
 	}
 
@@ -190,11 +186,11 @@ public class TrackingValues : IDisposable
 	{
 		get
 		{
-			return *(double*)((byte*)this.trackingValues + 104);
+			return this.trackingValues->timeElapsed;
 		}
 		set
 		{
-			*(double*)((byte*)this.trackingValues + 104) = value;
+			this.trackingValues->timeElapsed = value;
 		}
 	}
 
@@ -202,11 +198,11 @@ public class TrackingValues : IDisposable
 	{
 		get
 		{
-			return *(double*)((byte*)this.trackingValues + 112);
+			return this.trackingValues->trackingTimeMs;
 		}
 		set
 		{
-			*(double*)((byte*)this.trackingValues + 112) = value;
+			this.trackingValues->trackingTimeMs = value;
 		}
 	}
 
@@ -214,11 +210,11 @@ public class TrackingValues : IDisposable
 	{
 		get
 		{
-			return *(double*)((byte*)this.trackingValues + 120);
+			return this.trackingValues->timestampInSeconds;
 		}
 		set
 		{
-			*(double*)((byte*)this.trackingValues + 120) = value;
+			this.trackingValues->timestampInSeconds = value;
 		}
 	}
 
@@ -226,11 +222,11 @@ public class TrackingValues : IDisposable
 	{
 		get
 		{
-			return *(int*)((byte*)this.trackingValues + 128);
+			return this.trackingValues->coordinateSystemID;
 		}
 		set
 		{
-			*(int*)((byte*)this.trackingValues + 128) = value;
+			this.trackingValues->coordinateSystemID = value;
 		}
 	}
 

@@ -20,11 +20,11 @@ namespace NorroZo
             metaio.Vector2d* memory = (metaio.Vector2d*)NorroZo.Module1.@new(8u);
             try
             {
-                vector2d = (memory != null) ? NorroZo.Module1.Vector2d_ctor(memory, x, y) : (metaio.Vector2d*)0;
+                vector2d = (memory != null) ? NorroZo.Module1.Vector2d_ctor(memory, x, y) : null;
             }
             catch
             {
-                NorroZo.Module1.delete((void*)memory);
+                NorroZo.Module1.delete(memory);
                 throw;
             }
         }
@@ -34,11 +34,11 @@ namespace NorroZo
             metaio.Vector2d* memory = (metaio.Vector2d*)NorroZo.Module1.@new(8u);
             try
             {
-                vector2d = (memory != null) ? NorroZo.Module1.Vector2d_ctor(memory, n) : (metaio.Vector2d*)0;
+                vector2d = (memory != null) ? NorroZo.Module1.Vector2d_ctor(memory, n) : null;
             }
             catch
             {
-                NorroZo.Module1.delete((void*)memory);
+                NorroZo.Module1.delete(memory);
                 throw;
             }
         }
@@ -48,19 +48,19 @@ namespace NorroZo
             metaio.Vector2d* memory = (metaio.Vector2d*)NorroZo.Module1.@new(8u);
             try
             {
-                vector2d = (memory != null) ? NorroZo.Module1.Vector2d_ctor(memory) : (metaio.Vector2d*)0;
+                vector2d = (memory != null) ? NorroZo.Module1.Vector2d_ctor(memory) : null;
             }
             catch
             {
-                NorroZo.Module1.delete((void*)memory);
+                NorroZo.Module1.delete(memory);
                 throw;
             }
         }
 
         private void deleteObject()
         {
-            NorroZo.Module1.delete((void*)vector2d);
-            vector2d = (metaio.Vector2d*)0;
+            NorroZo.Module1.delete(vector2d);
+            vector2d = null;
         }
 
         ~Vector2d()
@@ -204,11 +204,11 @@ namespace NorroZo
             metaio.Vector2di* memory = (metaio.Vector2di*)NorroZo.Module1.@new(8u);
             try
             {
-                vector2di = (memory != null) ? NorroZo.Module1.Vector2di_ctor(memory, x, y) : (metaio.Vector2di*)0;
+                vector2di = (memory != null) ? NorroZo.Module1.Vector2di_ctor(memory, x, y) : null;
             }
             catch
             {
-                NorroZo.Module1.delete((void*)memory);
+                NorroZo.Module1.delete(memory);
                 throw;
             }
         }
@@ -218,11 +218,11 @@ namespace NorroZo
             metaio.Vector2di* memory = (metaio.Vector2di*)NorroZo.Module1.@new(8u);
             try
             {
-                vector2di = (memory != null) ? NorroZo.Module1.Vector2di_ctor(memory, n) : (metaio.Vector2di*)0;
+                vector2di = (memory != null) ? NorroZo.Module1.Vector2di_ctor(memory, n) : null;
             }
             catch
             {
-                NorroZo.Module1.delete((void*)memory);
+                NorroZo.Module1.delete(memory);
                 throw;
             }
         }
@@ -232,19 +232,19 @@ namespace NorroZo
             metaio.Vector2di* memory = (metaio.Vector2di*)NorroZo.Module1.@new(8u);
             try
             {
-                vector2di = (memory != null) ? NorroZo.Module1.Vector2di_ctor(memory) : (metaio.Vector2di*)0;
+                vector2di = (memory != null) ? NorroZo.Module1.Vector2di_ctor(memory) : null;
             }
             catch
             {
-                NorroZo.Module1.delete((void*)memory);
+                NorroZo.Module1.delete(memory);
                 throw;
             }
         }
 
         private void deleteObject()
         {
-            NorroZo.Module1.delete((void*)vector2di);
-            vector2di = (metaio.Vector2di*)0;
+            NorroZo.Module1.delete(vector2di);
+            vector2di = null;
         }
 
         ~Vector2di()

@@ -20,11 +20,11 @@ namespace NorroZo
             metaio.Vector3d* memory = (metaio.Vector3d*)NorroZo.Module1.@new(12u);
             try
             {
-                vector3d = (memory != null) ? NorroZo.Module1.Vector3d_ctor(memory, x, y, z) : (metaio.Vector3d*)0;
+                vector3d = (memory != null) ? NorroZo.Module1.Vector3d_ctor(memory, x, y, z) : null;
             }
             catch
             {
-                NorroZo.Module1.delete((void*)memory);
+                NorroZo.Module1.delete(memory);
                 throw;
             }
         }
@@ -34,11 +34,11 @@ namespace NorroZo
             metaio.Vector3d* memory = (metaio.Vector3d*)NorroZo.Module1.@new(12u);
             try
             {
-                vector3d = (memory != null) ? NorroZo.Module1.Vector3d_ctor(memory, n) : (metaio.Vector3d*)0;
+                vector3d = (memory != null) ? NorroZo.Module1.Vector3d_ctor(memory, n) : null;
             }
             catch
             {
-                NorroZo.Module1.delete((void*)memory);
+                NorroZo.Module1.delete(memory);
                 throw;
             }
         }
@@ -48,19 +48,19 @@ namespace NorroZo
             metaio.Vector3d* memory = (metaio.Vector3d*)NorroZo.Module1.@new(12u);
             try
             {
-                vector3d = (memory != null) ? NorroZo.Module1.Vector3d_ctor(memory) : (metaio.Vector3d*)0;
+                vector3d = (memory != null) ? NorroZo.Module1.Vector3d_ctor(memory) : null;
             }
             catch
             {
-                NorroZo.Module1.delete((void*)memory);
+                NorroZo.Module1.delete(memory);
                 throw;
             }
         }
 
         private void deleteObject()
         {
-            NorroZo.Module1.delete((void*)vector3d);
-            vector3d = (metaio.Vector3d*)0;
+            NorroZo.Module1.delete(vector3d);
+            vector3d = null;
         }
 
         ~Vector3d()

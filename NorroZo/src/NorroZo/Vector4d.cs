@@ -18,7 +18,7 @@ public class Vector4d : IDisposable
 			}
 			catch
 			{
-				Module1.delete((void*)native);
+				Module1.delete(native);
 				throw;
 			}
 		}
@@ -36,7 +36,7 @@ public class Vector4d : IDisposable
 			}
 			catch
 			{
-				Module1.delete((void*)native);
+				Module1.delete(native);
 				throw;
 			}
 		}
@@ -54,7 +54,7 @@ public class Vector4d : IDisposable
 			}
 			catch
 			{
-				Module1.delete((void*)native);
+				Module1.delete(native);
 				throw;
 			}
 		}
@@ -63,7 +63,7 @@ public class Vector4d : IDisposable
 
 	private unsafe void FreeNative()
 	{
-		Module1.delete((void*)this.vector4d);
+		Module1.delete(this.vector4d);
 		this.vector4d = null;
 	}
 
@@ -84,34 +84,22 @@ public class Vector4d : IDisposable
 
 	public static unsafe Vector4d operator +(Vector4d lhs, Vector4d rhs)
 	{
-		metaio.Vector4d* right;
-		metaio.Vector4d* left = lhs.vector4d;
-		right = rhs.vector4d;
-		return new Vector4d((float)((double)(*(float*)left) + (double)(*(float*)right)), (float)((double)(*(float*)((byte*)right + 4)) + (double)(*(float*)((byte*)left + 4))), (float)((double)(*(float*)((byte*)right + 8)) + (double)(*(float*)((byte*)left + 8))), (float)((double)(*(float*)((byte*)right + 12)) + (double)(*(float*)((byte*)left + 12))));
+		return new Vector4d(lhs.vector4d->x + rhs.vector4d->x, lhs.vector4d->y + rhs.vector4d->y, lhs.vector4d->z + rhs.vector4d->z, lhs.vector4d->w + rhs.vector4d->w);
 	}
 
 	public static unsafe Vector4d operator -(Vector4d lhs, Vector4d rhs)
 	{
-		metaio.Vector4d* right;
-		metaio.Vector4d* left = lhs.vector4d;
-		right = rhs.vector4d;
-		return new Vector4d((float)((double)(*(float*)left) - (double)(*(float*)right)), (float)((double)(*(float*)((byte*)left + 4)) - (double)(*(float*)((byte*)right + 4))), (float)((double)(*(float*)((byte*)left + 8)) - (double)(*(float*)((byte*)right + 8))), (float)((double)(*(float*)((byte*)left + 12)) - (double)(*(float*)((byte*)right + 12))));
+		return new Vector4d(lhs.vector4d->x - rhs.vector4d->x, lhs.vector4d->y - rhs.vector4d->y, lhs.vector4d->z - rhs.vector4d->z, lhs.vector4d->w - rhs.vector4d->w);
 	}
 
 	public static unsafe Vector4d operator *(Vector4d lhs, Vector4d rhs)
 	{
-		metaio.Vector4d* right;
-		metaio.Vector4d* left = lhs.vector4d;
-		right = rhs.vector4d;
-		return new Vector4d((float)((double)(*(float*)left) * (double)(*(float*)right)), (float)((double)(*(float*)((byte*)right + 4)) * (double)(*(float*)((byte*)left + 4))), (float)((double)(*(float*)((byte*)right + 8)) * (double)(*(float*)((byte*)left + 8))), (float)((double)(*(float*)((byte*)right + 12)) * (double)(*(float*)((byte*)left + 12))));
+		return new Vector4d(lhs.vector4d->x * rhs.vector4d->x, lhs.vector4d->y * rhs.vector4d->y, lhs.vector4d->z * rhs.vector4d->z, lhs.vector4d->w * rhs.vector4d->w);
 	}
 
 	public static unsafe Vector4d operator /(Vector4d lhs, Vector4d rhs)
 	{
-		metaio.Vector4d* right;
-		metaio.Vector4d* left = lhs.vector4d;
-		right = rhs.vector4d;
-		return new Vector4d((float)((double)(*(float*)left) / (double)(*(float*)right)), (float)((double)(*(float*)((byte*)left + 4)) / (double)(*(float*)((byte*)right + 4))), (float)((double)(*(float*)((byte*)left + 8)) / (double)(*(float*)((byte*)right + 8))), (float)((double)(*(float*)((byte*)left + 12)) / (double)(*(float*)((byte*)right + 12))));
+		return new Vector4d(lhs.vector4d->x / rhs.vector4d->x, lhs.vector4d->y / rhs.vector4d->y, lhs.vector4d->z / rhs.vector4d->z, lhs.vector4d->w / rhs.vector4d->w);
 	}
 
 	public unsafe float dot(ref Vector4d rhs)

@@ -9,7 +9,7 @@ namespace msclr.interop
 
         private void free_buffer()
         {
-            NorroZo.Module1.free((void*)_ptr);
+            NorroZo.Module1.free(_ptr);
         }
 
         [System.Runtime.ExceptionServices.HandleProcessCorruptedStateExceptions]
@@ -17,7 +17,7 @@ namespace msclr.interop
         {
             if (disposing)
             {
-                NorroZo.Module1.free((void*)_ptr);
+                NorroZo.Module1.free(_ptr);
             }
             else
             {
